@@ -1,0 +1,8 @@
+namespace Img4Dat.PathWorker {
+    public interface IPathWorker {
+        /// <summary>
+        /// HalveSingeStepsPathWorker returns a new collection and leaves its input unchanged.
+        /// </summary>
+        PolygonPaths DoWork(PolygonPaths polygonPath);
+    }
+}
