@@ -302,7 +302,7 @@ namespace Img4Dat
                 {
                     // Clamped so that a large Newton step cannot leave the parameter range of the
                     // curve.
-                    u[i] = Math.Clamp(u[i] - numerator / denominator, 0, 1);
+                    u[i] = Math.Min(Math.Max(u[i] - numerator / denominator, 0), 1);
                 }
             }
         }

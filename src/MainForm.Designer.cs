@@ -225,7 +225,7 @@ namespace Img4Dat
       Requantize
     }
 
-    private int Scaled(int value) => LogicalToDeviceUnits(value);
+    private int Scaled(int value) => Extensions.LogicalToDeviceUnits(value);
 
     private int ToolRowHeight => 2 * (Scaled(PaletteCellHeight) + Scaled(PaletteGap));
 
@@ -982,7 +982,7 @@ namespace Img4Dat
     }
 
     private static void SetTemplateNumber(NumericUpDown number, decimal value) =>
-      number.Value = Math.Clamp(Math.Round(value, number.DecimalPlaces), number.Minimum, number.Maximum);
+      number.Value = Math.Min(Math.Max(Math.Round(value, number.DecimalPlaces), number.Minimum), number.Maximum);
 
     #endregion
 
@@ -1025,7 +1025,7 @@ namespace Img4Dat
                 Graphics g = e.Graphics;
                 g.Clear(Parent?.BackColor ?? System.Drawing.SystemColors.Control);
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-                int radius = LogicalToDeviceUnits(5);
+                int radius = Extensions.LogicalToDeviceUnits(5);
                 System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(0, 0, Width - 1, Height - 1);
                 using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
                 {

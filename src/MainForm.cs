@@ -199,7 +199,7 @@ namespace Img4Dat
         // The wheel and buttons can push the scale above 800 %. The slider then rests at its end
         // while the label shows the real value. TrackBar rejects values outside its range, so the
         // clamp is required.
-        zoomTrackBar!.Value = Math.Clamp(percent, ZoomSliderMinPercent, ZoomSliderMaxPercent);
+        zoomTrackBar!.Value = Math.Min(Math.Max(percent, ZoomSliderMinPercent), ZoomSliderMaxPercent);
       }
       finally
       {
@@ -295,6 +295,23 @@ namespace Img4Dat
 
       pictureBox1.Invalidate();
       this.Text = AppTitle(Path.GetFileNameWithoutExtension(openFileDialog1.FileName));
+    }
+
+    private void OpenSVG(string fileName)
+    {
+        log.DebugFormat("OpenSVG({0})", fileName);
+        
+        openFile = fileName;
+        try
+        {
+            ;
+            
+        }
+        catch (ApplicationException ex)
+        {
+            MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
     }
 
     private void OpenBitmap(object sender, EventArgs e)

@@ -107,7 +107,7 @@ internal class PaletteButton : Button
     private void DrawChecker(Graphics g, Rectangle rect)
     {
         // The cell is 4 logical pixels scaled to the DPI, e.g. 8 device pixels at 200%.
-        int cell = LogicalToDeviceUnits(4);
+        int cell = Extensions.LogicalToDeviceUnits(4);
         using var brush = new SolidBrush(CheckerDark);
         for (int y = 0; y < rect.Height; y += cell)
         {

@@ -12,6 +12,10 @@ public class Point : IEquatable<Point>
         Y = y;
     }
 
+    public Point(double x, double y) : this((float)x, (float)y)
+    {
+    }
+
     /// <summary>
     /// The flag only selects this overload, which also stores the coordinates in ox and oy as the
     /// original position.
@@ -103,7 +107,7 @@ public class Point : IEquatable<Point>
         if (Y < graph.Bounds.Bottom)
             return false;
         int nCentre = 0;
-        Edge b = new Edge(this, graph.CalcMin());
+        Edge b = new Edge(this, graph.CalcMin(), 16, 16, true);
         foreach (Edge e in graph.Edges)
         {
             int iRes = e.Cut(b);
@@ -147,6 +151,12 @@ public class Point : IEquatable<Point>
         new Point(a.X * b, a.Y * b);
 
     public static Point operator /(Point a, float b) =>
+        new Point(a.X / b, a.Y / b);
+
+    public static Point operator *(Point a, double b) =>
+        new Point(a.X * b, a.Y * b);
+
+    public static Point operator /(Point a, double b) =>
         new Point(a.X / b, a.Y / b);
 
     public static Point operator -(Point a)

@@ -17,19 +17,27 @@ namespace Img4Dat
 
         public bool IsSet { get; set; }
 
+        /// <summary>
+        /// The side the template is seen from; its points' ox, oy and Z are taken in this view.
+        /// </summary>
+        public ViewDirection View { get; private set; } = ViewDirection.Front;
+
         public void Clear()
         {
             Points.Clear();
             Edges.Clear();
             Triangles.Clear();
             IsSet = false;
+            View = ViewDirection.Front;
         }
 
         public void OpenTemplate(string fileName)
         {
             // The file is read before Clear, so a read failure leaves the current template intact.
             string[] fileContent = File.ReadAllLines(fileName);
+            ViewDirection view = ViewDirection.Flattest(Coordinates(fileContent));
             Clear();
+            View = view;
             var edges = new List<string[]>();
             // Lines starting with "3" are triangles and "2" hard edges, others are ignored; the
             // second token is not used and coordinates come in triples from token 2 on.
@@ -39,10 +47,12 @@ namespace Img4Dat
                 if (tokens.Length == 0) continue;
                 if (tokens[0] == "3")
                 {
+                    View.ToPlane(tokens);
                     ParseTemplateTriangle(tokens);
                 }
                 else if (tokens[0] == "2")
                 {
+                    View.ToPlane(tokens);
                     edges.Add(tokens);
                 }
             }
@@ -53,6 +63,24 @@ namespace Img4Dat
                 ParseTemplateHardEdge(s);
             }
             IsSet = true;
+        }
+
+        /// <summary>
+        /// The LDraw coordinates of the triangle and edge lines, as they stand in the file.
+        /// </summary>
+        private static List<(float X, float Y, float Z)> Coordinates(string[] fileContent)
+        {
+            var result = new List<(float X, float Y, float Z)>();
+            foreach (string s in fileContent)
+            {
+                string[] tokens = s.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+                if (tokens.Length == 0 || (tokens[0] != "3" && tokens[0] != "2")) continue;
+                for (int i = 2; i + 2 < tokens.Length; i += 3)
+                {
+                    result.Add((ViewDirection.Parse(tokens[i]), ViewDirection.Parse(tokens[i + 1]), ViewDirection.Parse(tokens[i + 2])));
+                }
+            }
+            return result;
         }
 
         /// <summary>
@@ -208,6 +236,61 @@ namespace Img4Dat
             Triangles.Add(tri2);
             // The triangles share e2, which is tri1's E1 and tri2's E3.
             tri1.T1 = tri2;
+        }
+
+        /// <summary>
+        /// The placement that scales and centres the template so that it fills a width x height
+        /// image; with sameScale the smaller scale serves both axes, so the whole template shows.
+        /// An axis along which the template has no extent takes the other axis' scale.
+        /// </summary>
+        public TemplateMeta FitTo(int width, int height, bool sameScale)
+        {
+            if (Points.Count == 0)
+            {
+                return new TemplateMeta(width / 2f, height / 2f, 1f, 1f);
+            }
+            float minX = Points.Min(p => p.ox), maxX = Points.Max(p => p.ox);
+            float minY = Points.Min(p => p.oy), maxY = Points.Max(p => p.oy);
+            float scaleX = width / (maxX - minX);
+            float scaleY = height / (maxY - minY);
+            if (sameScale)
+            {
+                scaleX = scaleY = Math.Min(scaleX, scaleY);
+            }
+            if (float.IsInfinity(scaleX))
+            {
+                scaleX = float.IsInfinity(scaleY) ? 1f : scaleY;
+            }
+            if (float.IsInfinity(scaleY))
+            {
+                scaleY = scaleX;
+            }
+            return new TemplateMeta(width / 2f - scaleX * (minX + maxX) / 2f, height / 2f - scaleY * (minY + maxY) / 2f,
+                scaleX, scaleY);
+        }
+
+        /// <summary>
+        /// The depth of the template's surface at template coordinates (x, y): interpolated between
+        /// the corner depths of the triangle that holds the point, or the depth of the nearest
+        /// corner outside all triangles; 0 for an empty template.
+        /// </summary>
+        public float DepthAt(float x, float y)
+        {
+            const float Eps = 1e-4f;
+            foreach (Triangle t in Triangles)
+            {
+                float det = (t.P2.oy - t.P3.oy) * (t.P1.ox - t.P3.ox) + (t.P3.ox - t.P2.ox) * (t.P1.oy - t.P3.oy);
+                if (det == 0) continue;
+                float a = ((t.P2.oy - t.P3.oy) * (x - t.P3.ox) + (t.P3.ox - t.P2.ox) * (y - t.P3.oy)) / det;
+                float b = ((t.P3.oy - t.P1.oy) * (x - t.P3.ox) + (t.P1.ox - t.P3.ox) * (y - t.P3.oy)) / det;
+                float c = 1 - a - b;
+                if (a >= -Eps && b >= -Eps && c >= -Eps)
+                {
+                    return a * t.P1.Z + b * t.P2.Z + c * t.P3.Z;
+                }
+            }
+            Point? nearest = Points.OrderBy(p => (p.ox - x) * (p.ox - x) + (p.oy - y) * (p.oy - y)).FirstOrDefault();
+            return nearest?.Z ?? 0f;
         }
 
         /// <summary>

@@ -9,6 +9,30 @@ namespace Img4Dat
     /// </summary>
     class Undo
     {
+        /// <summary>
+        /// Maps each point of the graph, by reference, onto its copy, so a selection made of the
+        /// graph's points can be carried over to the restored lists.
+        /// </summary>
+        private readonly Dictionary<Point, Point> copies = new Dictionary<Point, Point>(ReferenceEqualityComparer.Instance);
+
+        public Undo(string description, PointList points, EdgeList edges)
+        {
+            Description = description;
+            AllPoints = points;
+            AllEdges = edges;
+            for (int i = 0; i < points.Count; i++)
+            {
+                copies[points[i]] = allPoints[i];
+            }
+        }
+
+        public string Description { get; }
+
+        /// <summary>
+        /// The copy of a point of the graph at the time of the step, or null where it has none.
+        /// </summary>
+        public Point? FindCopy(Point point) => copies.TryGetValue(point, out Point copy) ? copy : null;
+
         EdgeList allEdges;
         public EdgeList AllEdges
         {
