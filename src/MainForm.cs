@@ -265,6 +265,13 @@ namespace Img4Dat
 
       // Also rebuilds the history lists; UpdateHistoryList returns early when nothing changed.
       RefreshHistories();
+
+      // Mono keeps the keyboard focus on a control that was disabled above, and a disabled control
+      // swallows every key, shortcuts included, so the focus moves on to a control that is enabled.
+      if (ActiveControl is { Enabled: false } disabled)
+      {
+        SelectNextControl(disabled, true, false, true, true);
+      }
     }
 
     private static void SetTextIfChanged(ToolStripItem item, string text)
@@ -444,7 +451,7 @@ namespace Img4Dat
     {
       log.Debug("SaveBitmap");
       saveFileDialog1.Filter = "BMP(*.bmp)|*.bmp";
-      saveFileDialog1.FileName = openFile;
+      saveFileDialog1.FileName = Path.GetFileNameWithoutExtension(openFile) + ".bmp";
 
       if (!string.IsNullOrEmpty(openFileDialog1.InitialDirectory = settings.oldPath))
         saveFileDialog1.InitialDirectory = settings.oldPath;
