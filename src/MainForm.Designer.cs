@@ -529,6 +529,9 @@ namespace Img4Dat
         TabStop = false
       };
       list.DrawItem += (s, e) => HistoryList_DrawItem(s, e);
+      // Mono's ListBox looks up a typed letter among its items and throws when SelectionMode is
+      // None; the list has no use for keys.
+      list.KeyDown += (s, e) => e.Handled = true;
       return list;
     }
 

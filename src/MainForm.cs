@@ -267,10 +267,10 @@ namespace Img4Dat
       RefreshHistories();
 
       // Mono keeps the keyboard focus on a control that was disabled above, and a disabled control
-      // swallows every key, shortcuts included, so the focus moves on to a control that is enabled.
-      if (ActiveControl is { Enabled: false } disabled)
+      // swallows every key, shortcuts included, so the graph view takes the focus instead.
+      if (ActiveControl is { Enabled: false })
       {
-        SelectNextControl(disabled, true, false, true, true);
+        graphViewPanel.Focus();
       }
     }
 

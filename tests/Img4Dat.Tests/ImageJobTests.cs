@@ -104,11 +104,11 @@ public class ImageJobTests : IDisposable
         // Blue lies as far from red as from white; the lower palette index is the next best.
         Service.ReQuantArea(30, 5);
         Assert.Equal(0, Service.GetByteMatrix()![30, 5]);
-        Assert.Equal(2, Service.GetByteMatrix()![30, 19]);
+        Assert.Equal(2, Service.GetByteMatrix()![30, 16]);
 
         Service.RecolorArea(5, 5, 1);
-        Assert.Equal(1, Service.GetByteMatrix()![39, 18]);
-        Assert.Equal(2, Service.GetByteMatrix()![39, 19]);
+        Assert.Equal(1, Service.GetByteMatrix()![39, 15]);
+        Assert.Equal(2, Service.GetByteMatrix()![39, 16]);
     }
 
     [Fact]

@@ -20,7 +20,7 @@ internal static class Private
         target.GetType().GetMethod(method, Flags, null, args.Select(a => a.GetType()).ToArray(), null)!
             .Invoke(target, args);
 
-    /// <summary>A picture with a red left half, a blue right half and a white bottom row.</summary>
+    /// <summary>A picture with a red left half, a blue right half and four white rows below.</summary>
     public static string WritePicture(int width = 40, int height = 20)
     {
         string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
@@ -28,8 +28,8 @@ internal static class Private
         using (Graphics g = Graphics.FromImage(bitmap))
         {
             g.Clear(Color.White);
-            g.FillRectangle(Brushes.Red, 0, 0, width / 2, height - 1);
-            g.FillRectangle(Brushes.Blue, width / 2, 0, width - width / 2, height - 1);
+            g.FillRectangle(Brushes.Red, 0, 0, width / 2, height - 4);
+            g.FillRectangle(Brushes.Blue, width / 2, 0, width - width / 2, height - 4);
         }
         bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
         return file;
