@@ -747,10 +747,16 @@ namespace Img4Dat
       return button;
     }
 
-    private static ToolStripControlHost Host(System.Windows.Forms.Control control) => new ToolStripControlHost(control)
+    private static ToolStripControlHost Host(System.Windows.Forms.Control control)
     {
-      Margin = new System.Windows.Forms.Padding(1, 0, 4, 0)
-    };
+      // Mono shrinks a hosted control to its preferred size, which leaves a NumericUpDown no room
+      // for its text, so the control keeps at least the size it was given.
+      control.MinimumSize = control.Size;
+      return new ToolStripControlHost(control)
+      {
+        Margin = new System.Windows.Forms.Padding(1, 0, 4, 0)
+      };
+    }
     #endregion
 
     #region template controls

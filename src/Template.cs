@@ -66,7 +66,8 @@ namespace Img4Dat
         }
 
         /// <summary>
-        /// The LDraw coordinates of the triangle and edge lines, as they stand in the file.
+        /// The LDraw coordinates of the triangle and edge lines, as they stand in the file. A line
+        /// that cannot be parsed throws here, before the current template is cleared.
         /// </summary>
         private static List<(float X, float Y, float Z)> Coordinates(string[] fileContent)
         {
@@ -75,7 +76,8 @@ namespace Img4Dat
             {
                 string[] tokens = s.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
                 if (tokens.Length == 0 || (tokens[0] != "3" && tokens[0] != "2")) continue;
-                for (int i = 2; i + 2 < tokens.Length; i += 3)
+                int corners = tokens[0] == "3" ? 3 : 2;
+                for (int i = 2; i < 2 + 3 * corners; i += 3)
                 {
                     result.Add((ViewDirection.Parse(tokens[i]), ViewDirection.Parse(tokens[i + 1]), ViewDirection.Parse(tokens[i + 2])));
                 }

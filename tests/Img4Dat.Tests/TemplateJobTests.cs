@@ -1,0 +1,168 @@
+using Img4Dat.Triangulator;
+
+namespace Img4Dat.Tests;
+
+public class TemplateJobTests : IDisposable
+{
+    private const string FrontFace = "3 16 -40 0 -10 -40 24 -10 40 24 -10\n3 16 40 24 -10 40 0 -10 -40 0 -10";
+    private const string PartTop = "3 16 -40 0 20 -40 0 -20 40 0 -20\n3 16 40 0 -20 40 0 20 -40 0 20";
+
+    private readonly MainForm form = new MainForm();
+    private readonly List<string> files = new List<string>();
+
+    public void Dispose()
+    {
+        form.Dispose();
+        files.ForEach(File.Delete);
+    }
+
+    private Template Template => form.Get<Template>("template");
+
+    private string Write(string folder, string name, string content)
+    {
+        Directory.CreateDirectory(folder);
+        string file = Path.Combine(folder, name);
+        File.WriteAllText(file, content);
+        files.Add(file);
+        return file;
+    }
+
+    private void OpenPicture(int width, int height)
+    {
+        string picture = Private.WritePicture(width, height);
+        form.Call("OpenBitmap", picture);
+        File.Delete(picture);
+    }
+
+    private decimal Field(string name) => form.Get<NumericUpDown>(name).Value;
+
+    [Fact]
+    public void TheListOffersTheTemplatesFolderAndChoosingOneLoadsAndFitsIt()
+    {
+        string folder = Path.Combine(AppContext.BaseDirectory, "Templates");
+        string name = "list-" + Guid.NewGuid().ToString("N");
+        Write(folder, name + ".dat", FrontFace);
+        OpenPicture(200, 150);
+
+        form.Call("RefreshTemplateList");
+        ComboBox combo = form.Get<ToolStripComboBox>("templateComboItem").ComboBox;
+        Assert.Equal("(None)", combo.Items[0]);
+        Assert.Contains(name, combo.Items.Cast<string>());
+
+        form.Call("SelectTemplate", name);
+        Assert.True(Template.IsSet);
+        Assert.Equal(name, combo.SelectedItem);
+        Assert.Equal((100m, 45m, 2.5m, 2.5m), (Field("templatePosX"), Field("templatePosY"), Field("templateScaleXUpDown"), Field("templateScaleYUpDown")));
+        Assert.Contains(Template.Points, p => p.X == 0 && p.Y == 45);
+
+        form.Call("SelectTemplate", "(None)");
+        Assert.False(Template.IsSet);
+    }
+
+    [Fact]
+    public void ATemplateThatCannotBeParsedLeavesTheLoadedOneInPlace()
+    {
+        Template template = TemplateTests.Load(FrontFace.Split('\n'));
+        string folder = Path.GetTempPath();
+
+        Assert.Throws<FormatException>(() => template.OpenTemplate(Write(folder, Guid.NewGuid() + ".dat", "3 16 a b c 1 2 3 4 5 6")));
+        Assert.Throws<IndexOutOfRangeException>(() => template.OpenTemplate(Write(folder, Guid.NewGuid() + ".dat", PartTop + "\n2 24 1 2 3")));
+        Assert.Throws<FileNotFoundException>(() => template.OpenTemplate(Path.Combine(folder, Guid.NewGuid() + ".dat")));
+
+        Assert.True(template.IsSet);
+        Assert.Equal(4, template.Points.Count);
+        Assert.True(template.View.IsFront);
+    }
+
+    [Fact]
+    public void PlacementFieldsMoveAndScaleTheTemplateAndClearPutsItBack()
+    {
+        OpenPicture(200, 150);
+        form.Call("LoadTemplateFile", Write(Path.GetTempPath(), Guid.NewGuid() + ".dat", PartTop));
+        Assert.Equal((100m, 75m, 2.5m, 2.5m), (Field("templatePosX"), Field("templatePosY"), Field("templateScaleXUpDown"), Field("templateScaleYUpDown")));
+
+        form.Get<CheckBox>("templateLockRatio").Checked = false;
+        form.Call("FitTemplateToImage");
+        Assert.Equal(3.75m, Field("templateScaleYUpDown"));
+
+        form.Get<NumericUpDown>("templatePosX").Value = 50;
+        form.Get<NumericUpDown>("templateScaleXUpDown").Value = 2;
+        Point corner = Template.Points.First(p => p.ox == 40 && p.oy == 20);
+        Assert.Equal((130f, 150f), (corner.X, corner.Y));
+
+        form.Call("clearTemplateToolStripMenuItem_Click", form, EventArgs.Empty);
+        Assert.False(Template.IsSet);
+        Assert.Equal((100m, 75m, 1m, 1m), (Field("templatePosX"), Field("templatePosY"), Field("templateScaleXUpDown"), Field("templateScaleYUpDown")));
+    }
+
+    [Fact]
+    public void TheGraphHeaderNamesAViewOtherThanTheFront()
+    {
+        OpenPicture(200, 150);
+        ToolStripLabel header = form.Get<ToolStripLabel>("graphInfoLabel");
+
+        form.Call("LoadTemplateFile", Write(Path.GetTempPath(), Guid.NewGuid() + ".dat", PartTop));
+        form.Call("OnApplicationIdle", form, EventArgs.Empty);
+        Assert.Equal("no graph yet · template view: top", header.Text);
+
+        form.Call("LoadTemplateFile", Write(Path.GetTempPath(), Guid.NewGuid() + ".dat", FrontFace));
+        form.Call("OnApplicationIdle", form, EventArgs.Empty);
+        Assert.Equal("no graph yet", header.Text);
+    }
+
+    /// <summary>Triangulates a square between two colours on the template and reads the file.</summary>
+    private List<string[]> TriangulateAndSave(string template)
+    {
+        OpenPicture(200, 150);
+        if (template != null)
+        {
+            form.Call("LoadTemplateFile", Write(Path.GetTempPath(), Guid.NewGuid() + ".dat", template));
+        }
+        else
+        {
+            Template.CreateDefaultTemplate(200, 150);
+        }
+        Graph graph = GraphJobTests.Chain(true, (60, 50), (60, 100), (140, 100), (140, 50));
+        form.Set("graph", graph);
+        form.Get<List<PaletteButton>>("buttonColor")[2].Text = "4";
+        form.Get<List<PaletteButton>>("buttonColor")[1].Text = "15";
+        string file = Write(Path.GetTempPath(), Guid.NewGuid() + ".dat", "");
+
+        ITriangulator triangulator = new SimpleTriangulator { Template = Template, Graph = graph };
+        form.Call("SaveTriangles", file, triangulator.Triangulate(200, 150));
+
+        string[] lines = File.ReadAllLines(file);
+        Assert.Equal("0 Pattern " + Path.GetFileNameWithoutExtension(file), lines[0]);
+        Assert.Contains("0 BFC CERTIFY CCW", lines);
+        return lines.Select(l => l.Split(' ')).Where(t => t[0] == "3").ToList();
+    }
+
+    private static IEnumerable<string> Corners(List<string[]> triangles) =>
+        triangles.SelectMany(t => new[] { string.Join(" ", t, 2, 3), string.Join(" ", t, 5, 3), string.Join(" ", t, 8, 3) });
+
+    [Fact]
+    public void TriangulateAndSaveWritesEachTriangleInItsCodeOnTheTemplatesCorners()
+    {
+        List<string[]> triangles = TriangulateAndSave(PartTop);
+
+        Assert.Equal(new[] { "15", "4" }, triangles.Select(t => t[1]).Distinct().OrderBy(c => c));
+        IEnumerable<string> corners = Corners(triangles);
+        Assert.Contains("-40 0 20", corners);
+        Assert.Contains("40 0 -20", corners);
+        Assert.All(triangles, t => Assert.True(t[3] == "0" && t[6] == "0" && t[9] == "0"));
+        // The square spans image x 60 to 140 and y 50 to 100, placed at 100, 75 with scale 2.5.
+        Assert.Contains("-16 0 10", corners);
+        Assert.Contains("16 0 -10", corners);
+    }
+
+    [Fact]
+    public void WithoutATemplateImagePixelsAreWrittenAsTheyAre()
+    {
+        List<string[]> triangles = TriangulateAndSave(null!);
+
+        IEnumerable<string> corners = Corners(triangles);
+        Assert.Contains("200 150 0", corners);
+        Assert.Contains("60 50 0", corners);
+        Assert.Contains("140 100 0", corners);
+    }
+}
