@@ -5,7 +5,7 @@ using System.Reflection;
 namespace Img4Dat
 {
 
-  public partial class MainForm : Form
+  public partial class MainForm : Form, IMessageFilter
   {
     protected static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -98,6 +98,7 @@ namespace Img4Dat
 
       Application.Idle += OnApplicationIdle;
 
+      Application.AddMessageFilter(this);
       pictureBox1.MouseWheel += WorkArea_MouseWheel;
       pictureBox2.MouseWheel += WorkArea_MouseWheel;
       graphViewPanel.MouseWheel += WorkArea_MouseWheel;
@@ -1020,6 +1021,32 @@ namespace Img4Dat
       // coordinates.
       System.Drawing.Point anchor = sender is PictureBox pb ? new System.Drawing.Point(pb.Left + e.X, pb.Top + e.Y) : e.Location;
       SetZoom(e.Delta > 0 ? scale + ZoomStep : scale - ZoomStep, anchor);
+    }
+
+    /// <summary>
+    /// Hands the mouse wheel to the view under the mouse, as Windows does. Mono sends it to the
+    /// control with the keyboard focus instead, with the coordinates of the window under the mouse,
+    /// and a focused panel scrolls before its handlers run.
+    /// </summary>
+    public bool PreFilterMessage(ref Message m)
+    {
+      const int WM_MOUSEWHEEL = 0x020A;
+      if (m.Msg != WM_MOUSEWHEEL || !ContainsFocus)
+      {
+        return false;
+      }
+      foreach (var (view, picture) in new[] { (graphViewPanel, pictureBox1), (imageViewPanel, pictureBox2) })
+      {
+        if (!view.ClientRectangle.Contains(view.PointToClient(Cursor.Position)))
+        {
+          continue;
+        }
+        Control target = picture.ClientRectangle.Contains(picture.PointToClient(Cursor.Position)) ? picture : view;
+        System.Drawing.Point p = target.PointToClient(Cursor.Position);
+        WorkArea_MouseWheel(target, new MouseEventArgs(MouseButtons.None, 0, p.X, p.Y, (short)(m.WParam.ToInt64() >> 16)));
+        return true;
+      }
+      return false;
     }
 
     /// <summary>
