@@ -468,7 +468,9 @@ namespace Img4Dat
         RowCount = 2,
         Margin = new System.Windows.Forms.Padding(0),
         Padding = new System.Windows.Forms.Padding(0),
-        BackColor = System.Drawing.Color.Transparent,
+        // The strip's own colour: Mono paints a transparent control on a tool strip with bits of
+        // the strip's items.
+        BackColor = System.Drawing.Color.FromArgb(250, 250, 250),
         Size = new System.Drawing.Size(8 * (cellWidth + gap), 2 * (cellHeight + gap))
       };
 
@@ -802,7 +804,8 @@ namespace Img4Dat
         Text = "Same scale",
         Checked = true,
         AutoSize = true,
-        BackColor = System.Drawing.Color.Transparent
+        // The strip's own colour, as for the palette.
+        BackColor = System.Drawing.Color.FromArgb(250, 250, 250)
       };
       toolTip.SetToolTip(templateLockRatio, "Scale X and Scale Y change together");
       templateLockRatio.CheckedChanged += (s, e) =>
