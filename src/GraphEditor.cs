@@ -277,7 +277,7 @@ namespace Img4Dat
                         loeEdge.P1.Edges = lbeEdge.P2.Edges;
                         Edges.Remove(lbeEdge);
                         Points.Remove(p);
-                        loeEdge.P2.Edges.Add(loeEdge);
+                        loeEdge.P1.Edges.Add(loeEdge);
                         return;
                     }
                 }
@@ -522,6 +522,7 @@ namespace Img4Dat
                         }
                         // delete the point and the direct edge
                         Points.Remove(p2);
+                        selectedPoints.Remove(p2);
                         Edges.Remove(e1);
                         return;
                     }

@@ -201,6 +201,10 @@ namespace Img4Dat
 				}
 
 				editor.DeletePoints(removepoints);
+				foreach (Point p in removepoints)
+				{
+					selectedPoints.Remove(p);
+				}
 
 				Edge current_edge = null;
 				int ret = Edges.findEdge(currentPoints[0], currentPoints[length - 1], out current_edge);
@@ -292,6 +296,7 @@ namespace Img4Dat
 				{
 					Points.Remove(sortedPoints[i]);
 					Edges.Remove(sortedPoints[i].Edges[0]);
+					selectedPoints.Remove(sortedPoints[i]);
 				}
 
 				if (elements != -1)

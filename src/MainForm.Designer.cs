@@ -385,6 +385,10 @@ namespace Img4Dat
         TextAlign = HorizontalAlignment.Right,
         Enabled = false
       };
+      // Mono docks the field's text over its whole width, under the spin buttons, and so hides a
+      // right-aligned value; with the buttons docked first the text keeps the rest, as on Windows,
+      // where the parts are not docked and their order changes nothing.
+      segmentsUpDown.Controls[0].SendToBack();
       toolTip.SetToolTip(segmentsUpDown, "Number of segments for the circular arc");
       autoSegmentsCheckBox = new CheckBox
       {
@@ -844,6 +848,8 @@ namespace Img4Dat
         Width = Scaled(decimals > 1 ? 66 : 58),
         TextAlign = HorizontalAlignment.Right
       };
+      // The spin buttons are docked first, as for the segments field.
+      number.Controls[0].SendToBack();
       number.ValueChanged += TemplateNumber_ValueChanged;
       return number;
     }

@@ -122,6 +122,64 @@ public class GraphJobTests
         Assert.Equal(new[] { "Merge 2 points" }, graph.History);
     }
 
+    /// <summary>Each point has two edges, by its own count and by the graph's, and each edge ends at points of the graph.</summary>
+    private static void AssertClosedOutline(Graph graph)
+    {
+        Assert.All(graph.Points, p => Assert.Equal((2, 2), (p.C, graph.Edges.Count(e => e.P1 == p || e.P2 == p))));
+        Assert.All(graph.Edges, e => Assert.True(graph.Points.Any(p => p == e.P1) && graph.Points.Any(p => p == e.P2)));
+    }
+
+    [Fact]
+    public void PeakArcAndCircleLeaveNoRemovedPointSelected()
+    {
+        using var form = new MainForm();
+        void Run(string handler) => form.Call(handler, form, EventArgs.Empty);
+        Graph graph = Chain(true, (-5, 0), (3, 0), (4, 1), (4, 5), (-5, 5));
+        form.Set("graph", graph);
+        Select(graph, 1, 2);
+        Run("toolStripButtonMakePike_Click");
+        Assert.Equal(new[] { (4f, 0f) }, graph.Selection.SelectedPoints.Select(At));
+        Run("DeletePointButton_Click");
+        Assert.Equal(3, graph.Points.Count);
+        AssertClosedOutline(graph);
+
+        graph = Chain(true, (0, 0), (3, 4), (7, 5), (10, 0), (8, -6), (2, -6));
+        form.Set("graph", graph);
+        Select(graph, 0, 1, 2, 3);
+        form.Get<CheckBox>("autoSegmentsCheckBox").Checked = false;
+        form.Get<NumericUpDown>("segmentsUpDown").Value = 3;
+        Run("toolStripButtonCreateCircle_Click");
+        Assert.Equal(new[] { (0f, 0f), (10f, 0f) }, graph.Selection.SelectedPoints.Select(At));
+        Run("DeletePointButton_Click");
+        Assert.Equal(3, graph.Points.Count);
+        AssertClosedOutline(graph);
+
+        graph = Chain(true, (10, 0), (0, 10), (-10, 0), (0, -10));
+        form.Set("graph", graph);
+        Select(graph, 0);
+        form.Get<CheckBox>("autoSegmentsCheckBox").Checked = true;
+        Run("toolStripButtonCreateCircle_Click");
+        Assert.Empty(graph.Selection.SelectedPoints);
+        Run("DeletePointButton_Click");
+        Assert.Equal(new[] { "Replace with circle" }, graph.History);
+    }
+
+    [Fact]
+    public void DeletingAPointThatStartsBothItsEdgesJoinsItsNeighbours()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dat");
+        File.WriteAllLines(file, new[] { "2 24 10 10 0 30 10 2", "2 24 10 10 2 10 30 0", "2 24 30 10 0 30 30 2", "2 24 30 30 0 10 30 2" });
+        using var form = new MainForm();
+        Graph graph = GraphFile.LoadEdges(file);
+        File.Delete(file);
+        form.Set("graph", graph);
+
+        Select(graph, 0);
+        form.Call("DeletePointButton_Click", form, EventArgs.Empty);
+        Assert.Equal(3, graph.Edges.Count);
+        AssertClosedOutline(graph);
+    }
+
     [Fact]
     public void ShapeToolsPutTheSelectedPathOnALineACircleAnArcOrACurve()
     {
