@@ -919,6 +919,8 @@ namespace Img4Dat
         log.Error("Template konnte nicht geladen werden: " + file, ex);
         MessageBox.Show($"The template could not be loaded:\n{file}\n\n{ex.Message}",
           "Template", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        // The list names the template that stays loaded, not the file that failed.
+        RefreshTemplateList();
         return;
       }
       currentTemplateName = Path.GetFileNameWithoutExtension(file);

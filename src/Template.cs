@@ -35,7 +35,7 @@ namespace Img4Dat
         {
             // The file is read before Clear, so a read failure leaves the current template intact.
             string[] fileContent = File.ReadAllLines(fileName);
-            ViewDirection view = ViewDirection.Flattest(Coordinates(fileContent));
+            ViewDirection view = ViewDirection.Facing(Coordinates(fileContent).Where(corners => corners.Length == 3));
             Clear();
             View = view;
             var edges = new List<string[]>();
@@ -66,21 +66,23 @@ namespace Img4Dat
         }
 
         /// <summary>
-        /// The LDraw coordinates of the triangle and edge lines, as they stand in the file. A line
-        /// that cannot be parsed throws here, before the current template is cleared.
+        /// The LDraw coordinates of the corners of each triangle and edge line, as they stand in
+        /// the file. A line that cannot be parsed throws here, before the current template is
+        /// cleared.
         /// </summary>
-        private static List<(float X, float Y, float Z)> Coordinates(string[] fileContent)
+        private static List<(float X, float Y, float Z)[]> Coordinates(string[] fileContent)
         {
-            var result = new List<(float X, float Y, float Z)>();
+            var result = new List<(float X, float Y, float Z)[]>();
             foreach (string s in fileContent)
             {
                 string[] tokens = s.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
                 if (tokens.Length == 0 || (tokens[0] != "3" && tokens[0] != "2")) continue;
-                int corners = tokens[0] == "3" ? 3 : 2;
-                for (int i = 2; i < 2 + 3 * corners; i += 3)
+                var corners = new (float X, float Y, float Z)[tokens[0] == "3" ? 3 : 2];
+                for (int c = 0, i = 2; c < corners.Length; c++, i += 3)
                 {
-                    result.Add((ViewDirection.Parse(tokens[i]), ViewDirection.Parse(tokens[i + 1]), ViewDirection.Parse(tokens[i + 2])));
+                    corners[c] = (ViewDirection.Parse(tokens[i]), ViewDirection.Parse(tokens[i + 1]), ViewDirection.Parse(tokens[i + 2]));
                 }
+                result.Add(corners);
             }
             return result;
         }

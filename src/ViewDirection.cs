@@ -18,6 +18,15 @@ public sealed class ViewDirection
     /// <summary>Looking at the right (+X) side: z right, y down, x the depth.</summary>
     public static readonly ViewDirection Right = new ViewDirection("right side");
 
+    /// <summary>Looking at the back (+Z) side: -x right, y down, -z the depth.</summary>
+    public static readonly ViewDirection Back = new ViewDirection("back");
+
+    /// <summary>Looking up from below: x right, the front edge at the top, -y the depth.</summary>
+    public static readonly ViewDirection Bottom = new ViewDirection("bottom");
+
+    /// <summary>Looking at the left (-X) side: -z right, y down, -x the depth.</summary>
+    public static readonly ViewDirection Left = new ViewDirection("left side");
+
     private readonly string name;
 
     private ViewDirection(string name)
@@ -30,16 +39,26 @@ public sealed class ViewDirection
     public string Describe() => name;
 
     /// <summary>
-    /// The view from which the points lie flat: the LDraw axis along which they spread least
-    /// becomes the depth. On a tie the front view wins, then the top view.
+    /// The view from the side that the triangles face, the side from which they are seen
+    /// counter-clockwise, as LDraw parts wind them: the LDraw axis, with its sign, along which the
+    /// sum of their normals is longest. On a tie the front or back view wins, then the top or
+    /// bottom view; with no triangles, the front view.
     /// </summary>
-    public static ViewDirection Flattest(IEnumerable<(float X, float Y, float Z)> points)
+    public static ViewDirection Facing(IEnumerable<(float X, float Y, float Z)[]> triangles)
     {
-        float Spread(Func<(float X, float Y, float Z), float> axis) =>
-            points.Any() ? points.Max(axis) - points.Min(axis) : 0;
-        float x = Spread(p => p.X), y = Spread(p => p.Y), z = Spread(p => p.Z);
-        if (z <= y && z <= x) return Front;
-        return y <= x ? Top : Right;
+        float nx = 0, ny = 0, nz = 0;
+        foreach (var t in triangles)
+        {
+            float ax = t[1].X - t[0].X, ay = t[1].Y - t[0].Y, az = t[1].Z - t[0].Z;
+            float bx = t[2].X - t[0].X, by = t[2].Y - t[0].Y, bz = t[2].Z - t[0].Z;
+            nx += ay * bz - az * by;
+            ny += az * bx - ax * bz;
+            nz += ax * by - ay * bx;
+        }
+        float x = Math.Abs(nx), y = Math.Abs(ny), z = Math.Abs(nz);
+        if (z >= y && z >= x) return nz > 0 ? Back : Front;
+        if (y >= x) return ny > 0 ? Bottom : Top;
+        return nx > 0 ? Right : Left;
     }
 
     /// <summary>
@@ -50,6 +69,9 @@ public sealed class ViewDirection
     {
         if (this == Top) return (x, depth, 0 - y);
         if (this == Right) return (depth, y, x);
+        if (this == Back) return (0 - x, y, 0 - depth);
+        if (this == Bottom) return (x, 0 - depth, y);
+        if (this == Left) return (0 - depth, y, 0 - x);
         return (x, y, depth);
     }
 
@@ -58,6 +80,9 @@ public sealed class ViewDirection
     {
         if (this == Top) return (x, 0 - z, y);
         if (this == Right) return (z, y, x);
+        if (this == Back) return (0 - x, y, 0 - z);
+        if (this == Bottom) return (x, z, 0 - y);
+        if (this == Left) return (0 - z, y, 0 - x);
         return (x, y, z);
     }
 

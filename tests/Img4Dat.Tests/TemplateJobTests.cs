@@ -72,6 +72,22 @@ public class TemplateJobTests : IDisposable
         Assert.True(template.IsSet);
         Assert.Equal(4, template.Points.Count);
         Assert.True(template.View.IsFront);
+
+        // Chosen from the list, a file that fails leaves the list naming the loaded template.
+        string templates = Path.Combine(AppContext.BaseDirectory, "Templates");
+        string name = "good-" + Guid.NewGuid().ToString("N"), failing = "bad-" + Guid.NewGuid().ToString("N");
+        Write(templates, name + ".dat", FrontFace);
+        Write(templates, failing + ".dat", PartTop + "\n2 24 1O 0 0 5 0 0");
+        OpenPicture(200, 150);
+        form.Call("RefreshTemplateList");
+        form.Call("SelectTemplate", name);
+        ComboBox combo = form.Get<ToolStripComboBox>("templateComboItem").ComboBox;
+        combo.SelectedItem = failing;
+        using var closeMessage = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+        closeMessage.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != form).ToList().ForEach(f => f.Close());
+        form.Call("SelectTemplate", failing);
+        Assert.Equal(name, combo.SelectedItem);
+        Assert.True(Template.View.IsFront);
     }
 
     [Fact]
@@ -153,6 +169,23 @@ public class TemplateJobTests : IDisposable
         // The square spans image x 60 to 140 and y 50 to 100, placed at 100, 75 with scale 2.5.
         Assert.Contains("-16 0 10", corners);
         Assert.Contains("16 0 -10", corners);
+    }
+
+    [Fact]
+    public void ABackFaceGetsThePatternOnItselfFacingBackAndNotMirrored()
+    {
+        List<string[]> triangles = TriangulateAndSave("3 16 20 10 10 -20 10 10 -20 -10 10\n3 16 -20 -10 10 20 -10 10 20 10 10");
+
+        Assert.Equal(new[] { "15", "4" }, triangles.Select(t => t[1]).Distinct().OrderBy(c => c));
+        Assert.All(triangles, t => Assert.True(t[4] == "10" && t[7] == "10" && t[10] == "10"));
+        // Twice each triangle's area along +Z, the side it faces: together the 40 x 20 face.
+        float[] Corner(string[] t, int i) => new[] { float.Parse(t[i], LDrawFormat.Culture), float.Parse(t[i + 1], LDrawFormat.Culture) };
+        float[] normalZ = triangles.Select(t => (Corner(t, 5)[0] - Corner(t, 2)[0]) * (Corner(t, 8)[1] - Corner(t, 2)[1])
+            - (Corner(t, 5)[1] - Corner(t, 2)[1]) * (Corner(t, 8)[0] - Corner(t, 2)[0])).ToArray();
+        Assert.All(normalZ, n => Assert.True(n > 0));
+        Assert.Equal(1600, normalZ.Sum(), 2);
+        // The square's top left corner, image 60, 50, lies at the face's right as seen from the front.
+        Assert.Contains("8 -5 10", Corners(triangles));
     }
 
     [Fact]

@@ -15,7 +15,7 @@ public class TemplateTests
     [Fact]
     public void FitToFillsAndCentresWithAndWithoutSameScale()
     {
-        Template template = Load("3 16 0 0 0 10 0 0 0 10 0");
+        Template template = Load("3 16 0 0 0 0 10 0 10 0 0");
         Assert.True(template.View.IsFront);
 
         Assert.Equal(new TemplateMeta(0, 0, 10, 5), template.FitTo(100, 50, false));
