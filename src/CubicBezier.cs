@@ -102,10 +102,11 @@ namespace Img4Dat
             double dx = x4 - x1;
             double dy = y4 - y1;
             // d2 and d3 are the control points' distances from the chord times its length L, so
-            // (d2 + d3)² < 0.25·L² means the two distances sum to under 0.5.
+            // (d2 + d3)² < 0.25·L² means the two distances sum to under 0.5. A curve whose points
+            // all coincide never passes that test, so the depth ends the split after 1024 pieces.
             double d2 = Math.Abs((x2 - x4) * dy - (y2 - y4) * dx);
             double d3 = Math.Abs((x3 - x4) * dy - (y3 - y4) * dx);
-            if ((d2 + d3) * (d2 + d3) < 0.25 * (dx * dx + dy * dy))
+            if (depth >= 10 || (d2 + d3) * (d2 + d3) < 0.25 * (dx * dx + dy * dy))
             {
                 l.Add(new Point(x1234, y1234));
                 return;

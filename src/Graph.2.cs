@@ -461,7 +461,16 @@ namespace Img4Dat
                             Point middleB = center[j];
                             Point middleC = center[k];
 
-                            Point middleOfOuterCircle = calcMiddleOfOuterCircle(middleA, middleB, middleC);
+                            Point middleOfOuterCircle;
+                            try
+                            {
+                                middleOfOuterCircle = calcMiddleOfOuterCircle(middleA, middleB, middleC);
+                            }
+                            catch (NotImplementedException)
+                            {
+                                // Three points on one line have no circle; this triple is skipped.
+                                continue;
+                            }
 
                             thetaX += middleOfOuterCircle.X;
                             thetaY += middleOfOuterCircle.Y;
@@ -594,7 +603,7 @@ namespace Img4Dat
 
                         Edges.Remove(edge1);
                         Points.Remove(p);
-                        edge0.P2.Edges.Add(edge0);
+                        edge0.P1.Edges.Add(edge0);
 
                     }
                 }
@@ -799,8 +808,8 @@ namespace Img4Dat
                 }
             }
 
-            Pen edgePen = new System.Drawing.Pen(Color.Red);
-            Pen edgePen2 = new System.Drawing.Pen(Color.Yellow);
+            using Pen edgePen = new System.Drawing.Pen(Color.Red);
+            using Pen edgePen2 = new System.Drawing.Pen(Color.Yellow);
             edgePen.Width = 1;
 
             foreach (var item in Edges)
@@ -978,7 +987,16 @@ namespace Img4Dat
                         Point middleB = selectedPoints[j];
                         Point middleC = selectedPoints[k];
 
-                        Point middleOfOuterCircle = calcMiddleOfOuterCircle(middleA, middleB, middleC);
+                        Point middleOfOuterCircle;
+                        try
+                        {
+                            middleOfOuterCircle = calcMiddleOfOuterCircle(middleA, middleB, middleC);
+                        }
+                        catch (NotImplementedException)
+                        {
+                            // Three points on one line have no circle; this triple is skipped.
+                            continue;
+                        }
 
                         thetaX += middleOfOuterCircle.X;
                         thetaY += middleOfOuterCircle.Y;
@@ -1210,7 +1228,15 @@ namespace Img4Dat
                     elements = selectedPoints.Count;
 
 
-                createCircleSegment(ordPoints, elements);
+                try
+                {
+                    createCircleSegment(ordPoints, elements);
+                }
+                catch (NotImplementedException)
+                {
+                    // An inner point on the line through the ends gives no circle; nothing was changed.
+                    undo.Remove(undo.Last());
+                }
             }
         }
 
@@ -1274,7 +1300,7 @@ namespace Img4Dat
                         {
                             Point w = e.findOtherPoint(v);
 
-                            if (!w.Visited)
+                            if (!w.Visited && !predecessor.ContainsKey(w))
                             {
                                 predecessor[w] = v;
                                 if (w == start)

@@ -7,7 +7,7 @@ namespace Img4Dat
 {
     class ColinearLinesException : Exception
     {
-        public ColinearLinesException(string s) { }
+        public ColinearLinesException(string s) : base(s) { }
     }
 
     /// <summary>
@@ -214,6 +214,8 @@ namespace Img4Dat
             {
                 for (int j = 0; j <= firstCutIdx; j++)
                 {
+                    // A first cut piece with direction on both sides is left so the cleanup drops it.
+                    if (j == firstCutIdx && Edges[j].Left == direction && Edges[j].Right == direction) continue;
                     if (ccw)
                     {
                         Edges[j].Right = color;
@@ -391,7 +393,7 @@ namespace Img4Dat
                             e1.Right = e2.Left;
                             p1.Edges.Add(e1);
                             other.Edges.Insert(j + 1, new Edge(p1, e2.P2, e1.Left, e1.Left, true));
-                            toBeDeleted.Add(e2.P1);
+                            toBeDeleted.Add(e2.P2);
                             e2.P2.Edges.Remove(e2);
                             e2.P2 = p1;
                             p1.Edges.Add(e2);

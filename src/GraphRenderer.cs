@@ -89,8 +89,8 @@ namespace Img4Dat
 
             // Hard edges are drawn red and the others yellow. The brushes are shared static
             // objects, while the pens are made on each call.
-            Pen pYellow = new Pen(System.Drawing.Color.Red);
-            Pen pBlue = new Pen(System.Drawing.Color.Yellow);
+            using Pen pYellow = new Pen(System.Drawing.Color.Red);
+            using Pen pBlue = new Pen(System.Drawing.Color.Yellow);
             pYellow.Width = 1;
             foreach (Edge e in graph.Edges)
             {

@@ -185,7 +185,7 @@ namespace Img4Dat
 						foreach (Edge edge in p.Edges)
 						{
 							Point neighbour = edge.findOtherPoint(p);
-							if (!neighbour.Visited) {
+							if (!neighbour.Visited && !predecessors.ContainsKey(neighbour)) {
 								predecessors[neighbour] = p;
 								if (ReferenceEquals(neighbour, start)) {
 									return predecessors;

@@ -116,7 +116,15 @@ namespace Img4Dat
 				}
 
 				graph.PushUndo("Circular arc, " + elements + " segments");
-				createCircleSegment(points, elements);
+				try
+				{
+					createCircleSegment(points, elements);
+				}
+				catch (ColinearLinesException)
+				{
+					// An inner point on the line through the ends gives no circle; nothing was changed.
+					graph.DropLastUndo();
+				}
 			}
 		}
 		

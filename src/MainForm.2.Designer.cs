@@ -478,7 +478,7 @@ namespace Img4Dat
             this.buttonColor7.Size = new System.Drawing.Size(38, 20);
             this.buttonColor7.TabIndex = 18;
             this.buttonColor7.Text = "7";
-            this.buttonColor7.MouseClick += new System.Windows.Forms.MouseEventHandler(this.buttonColor0_MouseClick);
+            this.buttonColor7.MouseDown += new System.Windows.Forms.MouseEventHandler(this.buttonColor0_MouseClick);
             this.buttonColor7.KeyDown += new System.Windows.Forms.KeyEventHandler(this.buttonColor1_KeyDown);
             // 
             // buttonColor8

@@ -131,6 +131,7 @@ namespace Img4Dat
                 updateColors();
                 bitmapDest = null;
                 byteMatrix = null;
+                bakByteMatrix = null;
                 pictureBox2.Invalidate();
                 OpenBitmap(openFileDialog1.FileName);
                 settings.oldPath = System.IO.Path.GetDirectoryName(openFileDialog1.FileName);
@@ -165,7 +166,7 @@ namespace Img4Dat
                 scale = 1.0;
               
             }
-            catch (ApplicationException ex)
+            catch (ArgumentException ex)
             {
                 MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -271,7 +272,7 @@ namespace Img4Dat
         private void SaveTriangles(string name, List<Triangle> triangles)
         {
             log.DebugFormat("Write paths ({0})", name);
-            System.IO.StreamWriter sw = new System.IO.StreamWriter(name);
+            using System.IO.StreamWriter sw = new System.IO.StreamWriter(name);
             sw.WriteLine("0 Pattern " + System.IO.Path.GetFileNameWithoutExtension(name));
             sw.WriteLine("0 Name: " + System.IO.Path.GetFileName(name));
             sw.WriteLine("0 Author: Img4Dat [Img4Dat]");
@@ -441,11 +442,10 @@ namespace Img4Dat
             // A single level of backup is taken before every edit. Ctrl+U can undo only the most
             // recent matrix change.
             bakByteMatrix = byteMatrix.Clone();
-            // The click is mapped to a matrix cell by adding half a zoom step before dividing, so
-            // it rounds instead of truncating. For example, at scale 2.0 a click at screen X 3
-            // gives (3 + 1) / 2 = 2.
-            int x = (int)(((double)e.X+scale/2.0) / scale);
-            int y = (int)(((double)e.Y+scale/2.0) / scale);
+            // The click is mapped to the matrix cell under it by truncating, as the view draws it.
+            // For example, at scale 2.0 a click at screen X 3 gives 3 / 2 = 1.
+            int x = (int)((double)e.X / scale);
+            int y = (int)((double)e.Y / scale);
             if (radioButtonFill.Checked)
             {
                 byteMatrix.RecolorArea(x, y, drawColorIndex);
@@ -574,6 +574,7 @@ namespace Img4Dat
         }
         private void CreateDestImage()
         {
+            bitmapDest?.Dispose();
             bitmapDest = new Bitmap(pictureBox1.Image.Width, pictureBox1.Image.Height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
             System.Drawing.Imaging.BitmapData bitmapData = bitmapDest.LockBits(new System.Drawing.Rectangle(0, 0, pictureBox1.Image.Width, pictureBox1.Image.Height),
                 System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
@@ -644,7 +645,8 @@ namespace Img4Dat
                     {
                         rqAreas = bakRqAreas;
                     }
-                    CreateDestImage();
+                    if (byteMatrix != null)
+                        CreateDestImage();
                     pictureBox2.Invalidate();
                 }
             }

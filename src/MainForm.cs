@@ -299,10 +299,10 @@ namespace Img4Dat
       {
         OpenSVG(openFileDialog1.FileName);
         settings.oldPath = Path.GetDirectoryName(openFileDialog1.FileName);
+        this.Text = AppTitle(Path.GetFileNameWithoutExtension(openFileDialog1.FileName));
       }
 
       pictureBox1.Invalidate();
-      this.Text = AppTitle(Path.GetFileNameWithoutExtension(openFileDialog1.FileName));
     }
 
     private void OpenSVG(string fileName)
@@ -700,10 +700,10 @@ namespace Img4Dat
 
     private void LeftMouseInPictureBox2(MouseEventArgs e, object sender)
     {
-      // Half a zoomed pixel is added before dividing, so the position is rounded; at scale 4, X 6
-      // gives 2.
-      int x = (int)((e.X + scale / 2) / scale);
-      int y = (int)((e.Y + scale / 2) / scale);
+      // Truncated like the status bar, so the pixel under the mouse is taken; at scale 4, X 6
+      // gives 1.
+      int x = (int)(e.X / scale);
+      int y = (int)(e.Y / scale);
 
       if (paintTool == PaintTool.Fill)
       {

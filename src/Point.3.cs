@@ -37,7 +37,7 @@ namespace Img4Dat
         }
         public override string ToString()
         {
-            return String.Format("{0} {1} 0 ".Replace(',', '.'), X, Y);
+            return String.Format("{0} {1} 0 ", X, Y).Replace(',', '.');
         }
         public bool Equals(Point other)
         {

@@ -33,7 +33,11 @@ public class PointList : List<Point>
 
     public new void AddRange(IEnumerable<Point> points)
     {
-        AddRange((PointList)points);
+        if (points is PointList list)
+            AddRange(list);
+        else
+            foreach (Point point in points)
+                Add(point);
     }
 
     public void AddRange(PointList points)

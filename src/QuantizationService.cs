@@ -151,6 +151,7 @@ public class QuantizationService
         }
         destinationImage.Palette = colorPallet;
 
+        pictureBoxDestination.Image?.Dispose();
         pictureBoxDestination.Image = destinationImage;
         pictureBoxDestination.Refresh();
         pictureBoxDestination.Invalidate();

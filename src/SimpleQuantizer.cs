@@ -19,7 +19,7 @@ namespace Img4Dat {
         /// matches DestMatrix.Matrix[i].
         /// </summary>
         public SimpleQuantizer(Image source) {
-            Bitmap bitmap = new Bitmap(source);
+            using Bitmap bitmap = new Bitmap(source);
             colorLookUpTable = new Dictionary<int, byte>();
 
             //lock over bitmapdate

@@ -361,7 +361,7 @@ namespace Img4Dat
                 }
 
                 //add triangle
-                var newTri = new Triangle {P1 = pt1, P2 = pt2, P3 = pt3, E1 = e1, E2 = e2, E3 = e3, T1 = null, T2 = null, T3 = null};
+                var newTri = new Triangle {P1 = pt1, P2 = pt2, P3 = pt3, E1 = e1, E2 = e2, E3 = e3, T1 = null, T2 = null, T3 = null, Color = tri.Color};
                 //add neighbours
                 result.SetTriangleNeighboursWithEdges(newTri);
                 result.Triangles.Add(newTri);
@@ -376,8 +376,8 @@ namespace Img4Dat
         /// </summary>
         public void Paint(Graphics gr, double scale)
         {
-            var blue = new Pen(Color.Blue);
-            var purple = new Pen(Color.Purple);
+            using var blue = new Pen(Color.Blue);
+            using var purple = new Pen(Color.Purple);
             foreach (Edge edge in Edges)
             {
                 PointF p1 = new PointF((float) (edge.P1.X*scale - scale/2), (float) (edge.P1.Y*scale - scale/2));

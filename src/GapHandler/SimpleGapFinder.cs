@@ -71,9 +71,9 @@ public class SimpleGapFinder
 
     private void ConvertGapMatrixToList(ByteMatrix matrix)
     {
-        for (int y = 0; y < GapMatrix.Height - 1; y++)
+        for (int y = 0; y < GapMatrix.Height; y++)
         {
-            for (int x = 0; x < GapMatrix.Width - 1; x++)
+            for (int x = 0; x < GapMatrix.Width; x++)
             {
                 if (GapMatrix[x, y] != 0)
                 {

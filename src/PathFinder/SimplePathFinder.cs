@@ -416,7 +416,7 @@ public class SimplePathFinder
             else
             {
                 prev = toReturn.Points[firstIndex];
-                first = path[0];
+                first = prev;
             }
 
             int nextIndex = 0;

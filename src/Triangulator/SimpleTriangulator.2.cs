@@ -822,9 +822,9 @@ namespace Img4Dat.Triangulator
                     sameP = neigb.P2;
                     otherP1 = neigb.P3;
                     otherP2 = neigb.P1;
-                    sameP_olderTriangle1 = neigb.E2;
+                    sameP_olderTriangle1 = neigb.E1;
                     sameP_olderTriangle2 = neigb.E3;
-                    otherP1P2_oldTriangle = neigb.E1;
+                    otherP1P2_oldTriangle = neigb.E2;
                     neigb_1 = neigb.T2;
                     neigb_3 = neigb.T3;
                     neigb_2 = neigb.T1;
@@ -834,9 +834,9 @@ namespace Img4Dat.Triangulator
                     sameP = neigb.P3;
                     otherP1 = neigb.P1;
                     otherP2 = neigb.P2;
-                    sameP_olderTriangle1 = neigb.E3;
+                    sameP_olderTriangle1 = neigb.E2;
                     sameP_olderTriangle2 = neigb.E1;
-                    otherP1P2_oldTriangle = neigb.E2;
+                    otherP1P2_oldTriangle = neigb.E3;
                     neigb_1 = neigb.T3;
                     neigb_3 = neigb.T1;
                     neigb_2 = neigb.T2;
@@ -846,9 +846,9 @@ namespace Img4Dat.Triangulator
                     sameP = neigb.P1;
                     otherP1 = neigb.P2;
                     otherP2 = neigb.P3;
-                    sameP_olderTriangle1 = neigb.E1;
+                    sameP_olderTriangle1 = neigb.E3;
                     sameP_olderTriangle2 = neigb.E2;
-                    otherP1P2_oldTriangle = neigb.E3;
+                    otherP1P2_oldTriangle = neigb.E1;
                     neigb_1 = neigb.T1;
                     neigb_3 = neigb.T2;
                     neigb_2 = neigb.T3;
@@ -922,6 +922,13 @@ namespace Img4Dat.Triangulator
                 this.exchangeNeighourIn(neigb_3, neigb, tnew2);
             }
 
+            // Read before any swap changes the triangles. An outer side that is hard or cleared
+            // below gets no Delaunay check.
+            bool tE3Done = t.E3.Hard;
+            bool tnewE2Done = tnew.E2.Hard;
+            bool neigbE1Done = neigb == null || neigb.E1.Hard;
+            bool tnew2E2Done = neigb == null || tnew2.E2.Hard;
+
             foreach (Edge e in p.Edges)
             {
                 // Spokes created by the split are already edges of the mesh and are skipped. Any
@@ -933,20 +940,33 @@ namespace Img4Dat.Triangulator
                 if (!t.E3.Hard && Math.Abs(e.Cut(t.E3)) == 1)
                 {
                     this.clearLine(other, e, t, t.T3, t.E3, "  ");
+                    tE3Done = true;
                 }
                 else if (!tnew.E2.Hard && Math.Abs(e.Cut(tnew.E2)) == 1)
                 {
                     this.clearLine(other, e, tnew, tnew.T2, tnew.E2, "  ");
+                    tnewE2Done = true;
                 }
                 else if (neigb != null && !neigb.E1.Hard && Math.Abs(e.Cut(neigb.E1)) == 1)
                 {
                     this.clearLine(other, e, neigb, neigb.T1, neigb.E1, "  ");
+                    neigbE1Done = true;
                 }
                 else if (neigb != null && !tnew2.E2.Hard && Math.Abs(e.Cut(tnew2.E2)) == 1)
                 {
                     this.clearLine(other, e, tnew2, tnew2.T2, tnew2.E2, "  ");
+                    tnew2E2Done = true;
                 }
             }
+
+            if (!tE3Done)
+                this.checkDelaunay(t, t.T3);
+            if (!tnewE2Done)
+                this.checkDelaunay(tnew, tnew.T2);
+            if (!neigbE1Done)
+                this.checkDelaunay(neigb, neigb.T1);
+            if (!tnew2E2Done)
+                this.checkDelaunay(tnew2, tnew2.T2);
         }
 
         private bool swap(Triangle t1, Triangle t2, string pre)

@@ -336,12 +336,12 @@ namespace Img4Dat.Triangulator
             {
                 if (p.X < 0 || p.X > width)
                 {
-                    log.WarnFormat("Point is out of image width: ![0 < {0} < {1}]}", p.X, width);
+                    log.WarnFormat("Point is out of image width: ![0 < {0} < {1}]", p.X, width);
                     continue;
                 }
                 if (p.Y < 0 || p.Y > height)
                 {
-                    log.WarnFormat("Point is out of image height: ![0 < {0} < {1}]}", p.Y, height);
+                    log.WarnFormat("Point is out of image height: ![0 < {0} < {1}]", p.Y, height);
                     continue;
                 }
                 if ((p.X == 0f && (p.Y == 0f || p.Y == height)) || (p.X == width && (p.Y == 0f || p.Y == height)))
@@ -822,6 +822,13 @@ namespace Img4Dat.Triangulator
                 exchangeNeighourIn(tnnn3, tnn1, nt2);
             }
 
+            // Read before any swap changes the triangles. An outer side that is hard or cleared
+            // below gets no Delaunay check.
+            bool tE3HardDone = t.E3.Hard;
+            bool nt1E2HardDone = nt1.E2.Hard;
+            bool tnn1E1HardDone = tnn1 == null || tnn1.E1.Hard;
+            bool nt2E2HardDone = nt2 == null || nt2.E2.Hard;
+
             // Graph edges at p that are already sides of the new triangles are skipped. Any other
             // edge crossing an outer side is cleared, at most one side per edge.
             foreach (var pe in p.Edges)
@@ -835,19 +842,41 @@ namespace Img4Dat.Triangulator
                 if (!t.E3.Hard && Math.Abs(pe.Cut(t.E3)) == 1)
                 {
                     clearLine(other, pe, t, t.T3, t.E3, "  ");
+                    tE3HardDone = true;
                 }
                 else if (!nt1.E2.Hard && Math.Abs(pe.Cut(nt1.E2)) == 1)
                 {
                     clearLine(other, pe, nt1, nt1.T2, nt1.E2, "  ");
+                    nt1E2HardDone = true;
                 }
                 else if (tnn1 != null && !tnn1.E1.Hard && Math.Abs(pe.Cut(tnn1.E1)) == 1)
                 {
                     clearLine(other, pe, tnn1, tnn1.T1, tnn1.E1, "  ");
+                    tnn1E1HardDone = true;
                 }
                 else if (nt2 != null && !nt2.E2.Hard && Math.Abs(pe.Cut(nt2.E2)) == 1)
                 {
                     clearLine(other, pe, nt2, nt2.T2, nt2.E2, "  ");
+                    nt2E2HardDone = true;
                 }
+            }
+
+            // do the swaps, that are necessary for delaunay triangulation
+            if (!tE3HardDone)
+            {
+                checkDelaunay(t, t.T3);
+            }
+            if (!nt1E2HardDone)
+            {
+                checkDelaunay(nt1, nt1.T2);
+            }
+            if (!tnn1E1HardDone)
+            {
+                checkDelaunay(tnn1, tnn1.T1);
+            }
+            if (!nt2E2HardDone)
+            {
+                checkDelaunay(nt2, nt2.T2);
             }
         }
 

@@ -91,6 +91,23 @@ public class GraphJobTests
         graph.Selection.MoveSelectionHorizontal(0.5);
         graph.Selection.MoveSelectionVertical(-1);
         Assert.Equal(new[] { (10f, 10f), (20.5f, 9f), (30.5f, 9f) }, graph.Points.Select(At));
+
+        // A ladder of ten rungs: the path from one corner to the opposite one has eleven points.
+        graph = new Graph();
+        for (int i = 0; i < 10; i++)
+        {
+            graph.Points.Add(new Point(i, 0));
+            graph.Points.Add(new Point(i, 1));
+            graph.Edges.Add(new Edge(graph.Points[2 * i], graph.Points[2 * i + 1], 1, 2, true));
+            if (i > 0)
+            {
+                graph.Edges.Add(new Edge(graph.Points[2 * i - 2], graph.Points[2 * i], 1, 2, true));
+                graph.Edges.Add(new Edge(graph.Points[2 * i - 1], graph.Points[2 * i + 1], 1, 2, true));
+            }
+        }
+        Select(graph, 0, 19);
+        graph.Selection.SelectAllPointsBetweenTwoPoints();
+        Assert.Equal(11, graph.Selection.SelectedPoints.Count);
     }
 
     [Fact]
@@ -207,6 +224,13 @@ public class GraphJobTests
         Assert.Contains((0f, 0f), graph.Points.Select(At));
         Assert.Contains((10f, 0f), graph.Points.Select(At));
 
+        // Points on one line give no arc; nothing changes and no step is kept.
+        graph = Chain(false, (0, 0), (5, 0), (10, 0));
+        Select(graph, 0, 1, 2);
+        graph.Shapes.CreateCircle(-1);
+        Assert.Equal(new[] { (0f, 0f), (5f, 0f), (10f, 0f) }, graph.Points.Select(At));
+        Assert.Empty(graph.History);
+
         graph = Chain(false, (0, 0), (2, 3), (5, 4), (8, 3), (10, 0));
         Select(graph, 0, 1, 2, 3, 4);
         graph.Shapes.Fit();
@@ -214,6 +238,45 @@ public class GraphJobTests
         Assert.Equal((0f, 0f), At(graph.Points.First()));
         Assert.Contains((10f, 0f), graph.Points.Select(At));
         Assert.All(graph.Points.Skip(1).Where(p => At(p) != (10, 0)), p => Assert.True(p.Y > 0));
+    }
+
+    [Fact]
+    public void CuttingDropsThePiecesThatGetOneColourOnBothSides()
+    {
+        // A line across a square keeps its two parts outside, whichever way it runs.
+        foreach (bool down in new[] { false, true })
+        {
+            Graph square = Chain(true, (0, 0), (10, 0), (10, 10), (0, 10));
+            Graph line = down ? Chain(false, (5, 15), (5, 5), (5, -5), (5, -15)) : Chain(false, (5, -15), (5, -5), (5, 5), (5, 15));
+            square.Cutter.CutBest(line);
+            Assert.Equal(3, line.Edges.Count);
+            Assert.All(line.Edges, e => Assert.True(Math.Min(e.P1.Y, e.P2.Y) >= 10 || Math.Max(e.P1.Y, e.P2.Y) <= 0));
+        }
+
+        // The first edge's piece up to its first cut has the inside colour on both sides.
+        Graph a = Chain(true, (0, 0), (10, 0), (10, 10), (0, 10));
+        Graph b = Chain(true, (5, -5), (5, 5), (15, 5), (15, -5));
+        foreach (Edge e in a.Edges)
+        {
+            (e.Left, e.Right) = ((byte)3, (byte)16);
+        }
+        foreach (Edge e in b.Edges)
+        {
+            (e.Left, e.Right) = ((byte)7, (byte)16);
+        }
+        a.Cutter.Cut(b);
+        Assert.DoesNotContain(a.Edges, e => At(e.P1) == (0, 0));
+    }
+
+    [Fact]
+    public void PointListsTakeAnyCollectionAndACurveOfOnePointFlattens()
+    {
+        var list = new PointList();
+        list.AddRange(new[] { new Point(2, -3), new Point(-1, 4) }.Where(p => true));
+        Assert.Equal((-1f, 2f, 4f, -3f), (list.Bounds.Left, list.Bounds.Right, list.Bounds.Top, list.Bounds.Bottom));
+
+        var p = new Point(1, 1);
+        Assert.All(new CubicBezier(p, p, p, p).ToPoints(), q => Assert.Equal((1f, 1f), At(q)));
     }
 
     [Fact]

@@ -57,6 +57,26 @@ public class ImageJobTests : IDisposable
     }
 
     [Fact]
+    public void LonePixelsAreRequantizedAsGapsUpToTheLastColumnAndRow()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+        using (var bitmap = new Bitmap(10, 6))
+        {
+            using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.White);
+            bitmap.SetPixel(4, 2, Color.Red);
+            bitmap.SetPixel(9, 3, Color.Red);
+            bitmap.SetPixel(6, 5, Color.Red);
+            bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+        }
+        Assert.True((bool)form.Call("OpenBitmap", file)!);
+        File.Delete(file);
+        Service.AddColorToQuantisation(Color.White);
+        Service.AddColorToQuantisation(Color.Red);
+
+        Assert.All(new[] { (4, 2), (9, 3), (6, 5) }, p => Assert.Equal(0, Service.GetByteMatrix()![p.Item1, p.Item2]));
+    }
+
+    [Fact]
     public void TheSeventeenthColourIsRefused()
     {
         OpenWithColors(Enumerable.Range(0, 16).Select(i => Color.FromArgb(i * 16, 0, 0)).ToArray());
@@ -109,6 +129,12 @@ public class ImageJobTests : IDisposable
         Service.RecolorArea(5, 5, 1);
         Assert.Equal(1, Service.GetByteMatrix()![39, 15]);
         Assert.Equal(2, Service.GetByteMatrix()![39, 16]);
+
+        // At scale 4 a click on the right half of pixel (5, 17) paints that pixel.
+        form.Set("scale", 4.0);
+        form.Set("drawColorIndex", (byte)0);
+        form.Call("LeftMouseInPictureBox2", Private.Click(MouseButtons.Left, 23, 71), Quantized);
+        Assert.Equal((0, 2), (Service.GetByteMatrix()![5, 17], Service.GetByteMatrix()![6, 17]));
     }
 
     [Fact]
