@@ -39,30 +39,30 @@ namespace Img4Dat
             stb.Append("CubicBezier: (<");
             // Invariant culture keeps '.' as the decimal separator; at most three decimals are
             // printed.
-            stb.Append(P0.X.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P0.X.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append(", ");
-            stb.Append(P0.Y.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P0.Y.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append("> ");
 
             stb.Append("<");
 
-            stb.Append(P1.X.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P1.X.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append(", ");
-            stb.Append(P1.Y.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P1.Y.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append("> ");
 
             stb.Append("<");
 
-            stb.Append(P2.X.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P2.X.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append(", ");
-            stb.Append(P2.Y.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P2.Y.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append("> ");
 
             stb.Append("<");
 
-            stb.Append(P3.X.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P3.X.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append(", ");
-            stb.Append(P3.Y.ToString("#.###", System.Globalization.CultureInfo.InvariantCulture));
+            stb.Append(P3.Y.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
             stb.Append(">)");
 
             return stb.ToString();

@@ -189,6 +189,30 @@ public class TemplateJobTests : IDisposable
     }
 
     [Fact]
+    public void APointOnASideOfTheMeshLeavesNoNeighbourInsideATrianglesCircle()
+    {
+        var graph = new Graph();
+        foreach (var (x, y) in new[] { (30f, 30f), (30f, 90f), (30f, 40f) })
+        {
+            graph.Points.Add(new Point(x, y));
+        }
+        var template = new Template();
+        template.CreateDefaultTemplate(100, 100);
+
+        List<Triangle> triangles = new SimpleTriangulator { Template = template, Graph = graph }.Triangulate(100, 100);
+
+        foreach (Triangle t in triangles)
+        {
+            Point centre = GeometryHelper.CalcMiddleOfOuterCircle(t.P1, t.P2, t.P3);
+            foreach (Triangle n in new[] { t.T1, t.T2, t.T3 }.Where(n => n != null))
+            {
+                Point opposite = new[] { n.P1, n.P2, n.P3 }.First(q => q != t.P1 && q != t.P2 && q != t.P3);
+                Assert.True(Point.Distance(opposite, centre) > Point.Distance(t.P1, centre) - 0.01);
+            }
+        }
+    }
+
+    [Fact]
     public void WithoutATemplateImagePixelsAreWrittenAsTheyAre()
     {
         List<string[]> triangles = TriangulateAndSave(null!);
