@@ -32,8 +32,8 @@ namespace Img4Dat
         /// </summary>
         public ByteMatrix(byte[,] bytes)
         {
-            Width = (int)bytes.GetLength(0);
-            Height = (int)bytes.GetLength(1);
+            Width = bytes.GetLength(0);
+            Height = bytes.GetLength(1);
             Matrix = new byte[Width * Height];
             for (int y = 0; y < Height;y++)
             {

@@ -107,7 +107,7 @@ namespace Img4Dat
             var arclen = _arclen;
             double totalLen = arclen[arclen.Count - 1];
             Point ptP0 = pts[0];
-            Point tangent = Point.Normalize((Point)(pts[1] - ptP0));
+            Point tangent = Point.Normalize(pts[1] - ptP0);
             Point vecAccum = tangent;
             double tSum = 1;
             // Limits the blend to points 2..min(8, last - 1), e.g. last = 20 uses points 2 to 8.
@@ -116,7 +116,7 @@ namespace Img4Dat
             {
                 double t = 1 - arclen[i] / totalLen;
                 double t3 = t*t*t;
-                Point vecCur = Point.Normalize((Point)(pts[i] - ptP0));
+                Point vecCur = Point.Normalize(pts[i] - ptP0);
                 vecAccum += vecCur * t3;
                 tSum += t3;
             }
@@ -137,7 +137,7 @@ namespace Img4Dat
             var arclen = _arclen;
             double totalLen = arclen[arclen.Count - 1];
             Point ptP3 = pts[pts.Count - 1];
-            Point tangent = Point.Normalize((Point)(pts[pts.Count - 2] - ptP3));
+            Point tangent = Point.Normalize(pts[pts.Count - 2] - ptP3);
             Point vecAccum = tangent;
             double tSum = 1;
             first = Math.Max(pts.Count - END_TANGENT_N_PTS - 1, first + 1);
@@ -145,7 +145,7 @@ namespace Img4Dat
             {
                 double t = arclen[i]/totalLen;
                 double t3 = t*t*t;
-                Point vecCur = Point.Normalize((Point)(pts[i] - ptP3));
+                Point vecCur = Point.Normalize(pts[i] - ptP3);
                 vecAccum += vecCur * t3;
                 tSum += t3;
             }
@@ -178,13 +178,13 @@ namespace Img4Dat
             {
                 double t = (arclen[en] - minLeftArcLen) / spanLeftArcLen;
                 double t3 = t * t * t;
-                Point vecCur = Point.Normalize((Point)(pts[en] - ptCenter));
+                Point vecCur = Point.Normalize(pts[en] - ptCenter);
                 vecLeftAccum += vecCur * t3;
                 tLeftSum += t3;
             }
             Point centerTangent1 = Point.Length(vecLeftAccum) > EPSILON && tLeftSum > EPSILON
                                        ? Point.Normalize(vecLeftAccum / tLeftSum)
-                                       : Point.Normalize((Point) (pts[split - 1] - ptCenter));
+                                       : Point.Normalize(pts[split - 1] - ptCenter);
 
             /* Measure in the right direction */
             double totalRightLen = arclen[last] - totalLeftLen;
@@ -196,20 +196,20 @@ namespace Img4Dat
             {
                 double t = 1 - (arclen[en] - totalLeftLen) / totalRightLen;
                 double t3 = t * t * t;
-                Point vecCur = Point.Normalize((Point)(ptCenter - pts[en]));
+                Point vecCur = Point.Normalize(ptCenter - pts[en]);
                 vecRightAccum += vecCur * t3;
                 tRightSum += t3;
             }
             Point centerTangent2 = Point.Length(vecRightAccum) > EPSILON && tRightSum > EPSILON
                                        ? Point.Normalize(vecRightAccum / tRightSum)
-                                       : Point.Normalize((Point) (ptCenter - pts[split + 1]));
+                                       : Point.Normalize(ptCenter - pts[split + 1]);
             Point centerTangent = centerTangent1 + centerTangent2;
             // The sides cancel at a sharp reversal; retry with only the immediate neighbours, and
             // if those cancel too return the left direction alone.
             if (Point.LengthSquared(centerTangent) < EPSILON)
             {
-                centerTangent1 = Point.Normalize((Point) (pts[split - 1] - ptCenter));
-                centerTangent2 = Point.Normalize((Point)(ptCenter - pts[split + 1]));
+                centerTangent1 = Point.Normalize(pts[split - 1] - ptCenter);
+                centerTangent2 = Point.Normalize(ptCenter - pts[split + 1]);
                 centerTangent = centerTangent1 + centerTangent2;
                 if (Point.LengthSquared(centerTangent) < EPSILON)
                     return centerTangent1;

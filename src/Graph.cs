@@ -102,8 +102,8 @@ namespace Img4Dat
                 y += p.Y;
             }
 
-            x /= (float)Points.Count;
-            y /= (float)Points.Count;
+            x /= Points.Count;
+            y /= Points.Count;
             return new Point(x, y);
         }
 

@@ -133,7 +133,7 @@ namespace Img4Dat
             {
                 log.DebugFormat("Merge Points");
                 graph.PushUndo($"Merge {selectedPoints.Count} points");
-                float count = (float)selectedPoints.Count;
+                float count = selectedPoints.Count;
                 float xpos = 0;
                 float ypos = 0;
                 foreach (Point p in selectedPoints)
