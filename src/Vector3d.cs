@@ -23,10 +23,9 @@ namespace Img4Dat
         /// </summary>
         public static Vector3D KreuzProdukt(Vector3D a, Vector3D b)
         {
-            var kreuzProdukt = new Vector3D(a.Y*b.Z - a.Z*b.Y,
-                                            a.Z*b.X - a.X*b.Z,
-                                            a.X*b.Y - a.Y*b.X);
-            return kreuzProdukt;
+            return new Vector3D(a.Y*b.Z - a.Z*b.Y,
+                                a.Z*b.X - a.X*b.Z,
+                                a.X*b.Y - a.Y*b.X);
         }
 
         public double X { get; set; }

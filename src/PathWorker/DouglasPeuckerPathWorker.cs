@@ -10,11 +10,9 @@ namespace Img4Dat.PathWorker
     {
         public PolygonPaths DoWork(PolygonPaths polygonPaths)
         {
-            PolygonPaths retval = polygonPaths;
-
-            for (int pathsCounter = 0; pathsCounter < retval.Count; pathsCounter++)
+            for (int pathsCounter = 0; pathsCounter < polygonPaths.Count; pathsCounter++)
             {
-                PolygonPath path = retval[pathsCounter];
+                PolygonPath path = polygonPaths[pathsCounter];
                 if (path.Count <= 2)
                     continue;
                 while (true)
@@ -54,7 +52,7 @@ namespace Img4Dat.PathWorker
                     path.RemoveAt(removablePointIndex);
                 }
             }
-            return retval;
+            return polygonPaths;
         }
 
         /// <summary>
@@ -71,8 +69,7 @@ namespace Img4Dat.PathWorker
         {
             var AB = new Point(B.X - A.X, B.Y - A.Y);
             var AC = new Point(C.X - A.X, C.Y - A.Y);
-            var cross = (double) (AB.X*AC.Y - AB.Y*AC.X);
-            return cross;
+            return AB.X*AC.Y - AB.Y*AC.X;
         }
 
         private double distance(Point A, Point B)
