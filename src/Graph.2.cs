@@ -75,15 +75,15 @@ namespace Img4Dat
         }
 
         /// <summary>
-        /// Only points with C of 2 are removed, each bridged by RemovePointWithTwoEdges. All others
-        /// are skipped without notice. Sorting by C is stable and does not change which points
+        /// Only points with Degree of 2 are removed, each bridged by RemovePointWithTwoEdges. All others
+        /// are skipped without notice. Sorting by Degree is stable and does not change which points
         /// qualify.
         /// </summary>
         private void deletePoints(IList<Point> Points)
         {
-            foreach (var point in Points.OrderBy(o => o.C))
+            foreach (var point in Points.OrderBy(o => o.Degree))
             {
-                if (point.C == 2)
+                if (point.Degree == 2)
                 {
                     RemovePointWithTwoEdges(point);
                 }
@@ -354,7 +354,7 @@ namespace Img4Dat
                 // the averaged position.
                 selectedPoints.Remove(p0);
 
-                // deletePoints only removes points whose C is 2. Other selected points stay where
+                // deletePoints only removes points whose Degree is 2. Other selected points stay where
                 // they are.
                 deletePoints(selectedPoints);
 
@@ -428,7 +428,7 @@ namespace Img4Dat
         /// </summary>
         private void replaceCircle(int elements)
         {
-            if (selectedPoints[0].C == 2)
+            if (selectedPoints[0].Degree == 2)
             {
                 undo.Add(new Undo() { AllPoints = Points, AllEdges = Edges });
 
@@ -536,7 +536,7 @@ namespace Img4Dat
         /// Removes a point with exactly two edges. The four branches cover the four ways the two
         /// edges can share their endpoint. Two edges that join the same pair of points are left
         /// unchanged. When the two neighbours are themselves joined, the three form a triangle: if
-        /// both neighbours also have C of 2, the whole triangle is removed; otherwise only the two
+        /// both neighbours also have Degree of 2, the whole triangle is removed; otherwise only the two
         /// edges go. When the neighbours are not joined, edge0 is stretched over to the far end of
         /// edge1 and edge1 is dropped.
         /// </summary>
@@ -556,7 +556,7 @@ namespace Img4Dat
 
                     if (i != 0)
                     {
-                        if (edge0.P2.C == 2 && edge1.P2.C == 2)
+                        if (edge0.P2.Degree == 2 && edge1.P2.Degree == 2)
                         {
                             Edges.Remove(edge0);
                             Edges.Remove(edge1);
@@ -573,7 +573,7 @@ namespace Img4Dat
                             // are still attached elsewhere. Then it takes the removed edge's
                             // colour on the side that faced the removed point, with i telling
                             // which way it runs.
-                            if (otherEdge.P1.C < 2 || otherEdge.P2.C < 2)
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(otherEdge);
                             }
@@ -585,11 +585,11 @@ namespace Img4Dat
                                     otherEdge.Left = edge0.Left;
                             }
                             Points.Remove(p);
-                            // Neighbours left with C below 2 are removed too, so no loose points
+                            // Neighbours left with Degree below 2 are removed too, so no loose points
                             // remain.
-                            if (otherEdge.P1.C < 2)
+                            if (otherEdge.P1.Degree < 2)
                                 Points.Remove(otherEdge.P1);
-                            if (otherEdge.P2.C < 2)
+                            if (otherEdge.P2.Degree < 2)
                                 Points.Remove(otherEdge.P2);
 
                         }
@@ -616,7 +616,7 @@ namespace Img4Dat
                     i = Edges.findEdge(edge0.P2, edge1.P1, out otherEdge);
                     if (i != 0)
                     {
-                        if (edge0.P2.C == 2 && edge1.P1.C == 2)
+                        if (edge0.P2.Degree == 2 && edge1.P1.Degree == 2)
                         {
                             Edges.Remove(edge0);
                             Edges.Remove(edge1);
@@ -629,7 +629,7 @@ namespace Img4Dat
                         {
                             Edges.Remove(edge0);
                             Edges.Remove(edge1);
-                            if (otherEdge.P1.C < 2 || otherEdge.P2.C < 2)
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(otherEdge);
                             }
@@ -641,9 +641,9 @@ namespace Img4Dat
                                     otherEdge.Left = edge0.Left;
                             }
                             Points.Remove(p);
-                            if (otherEdge.P1.C < 2)
+                            if (otherEdge.P1.Degree < 2)
                                 Points.Remove(otherEdge.P1);
-                            if (otherEdge.P2.C < 2)
+                            if (otherEdge.P2.Degree < 2)
                                 Points.Remove(otherEdge.P2);
                         }
                     }
@@ -667,7 +667,7 @@ namespace Img4Dat
 
                     if (i != 0)
                     {
-                        if (edge0.P1.C == 2 && edge1.P2.C == 2)
+                        if (edge0.P1.Degree == 2 && edge1.P2.Degree == 2)
                         {
                             Edges.Remove(edge0);
                             Edges.Remove(edge1);
@@ -680,7 +680,7 @@ namespace Img4Dat
                         {
                             Edges.Remove(edge0);
                             Edges.Remove(edge1);
-                            if (otherEdge.P1.C < 2 || otherEdge.P2.C < 2)
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(otherEdge);
                             }
@@ -692,9 +692,9 @@ namespace Img4Dat
                                     otherEdge.Left = edge0.Right;
                             }
                             Points.Remove(p);
-                            if (otherEdge.P1.C < 2)
+                            if (otherEdge.P1.Degree < 2)
                                 Points.Remove(otherEdge.P1);
-                            if (otherEdge.P2.C < 2)
+                            if (otherEdge.P2.Degree < 2)
                                 Points.Remove(otherEdge.P2);
                         }
                     }
@@ -718,7 +718,7 @@ namespace Img4Dat
 
                     if (i != 0)
                     {
-                        if (edge0.P1.C == 2 && edge1.P1.C == 2)
+                        if (edge0.P1.Degree == 2 && edge1.P1.Degree == 2)
                         {
                             Edges.Remove(edge0);
                             Edges.Remove(edge1);
@@ -731,7 +731,7 @@ namespace Img4Dat
                         {
                             Edges.Remove(edge0);
                             Edges.Remove(edge1);
-                            if (otherEdge.P1.C < 2 || otherEdge.P2.C < 2)
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(otherEdge);
                             }
@@ -743,9 +743,9 @@ namespace Img4Dat
                                     otherEdge.Left = edge0.Right;
                             }
                             Points.Remove(p);
-                            if (otherEdge.P1.C < 2)
+                            if (otherEdge.P1.Degree < 2)
                                 Points.Remove(otherEdge.P1);
-                            if (otherEdge.P2.C < 2)
+                            if (otherEdge.P2.Degree < 2)
                                 Points.Remove(otherEdge.P2);
                         }
                     }
@@ -776,9 +776,9 @@ namespace Img4Dat
 
             foreach (var item in this.Points)
             {
-                // Points with C below 1 are drawn as single points even when selected, because
+                // Points with Degree below 1 are drawn as single points even when selected, because
                 // this test comes before the selection test.
-                if (item.C < 1)
+                if (item.Degree < 1)
                 {
                     gr.FillEllipse(bSingle, (float)(item.X * scale - (scale + rad) / 2), (float)(item.Y * scale - (scale + rad) / 2), rad, rad);
                 }
@@ -786,19 +786,19 @@ namespace Img4Dat
                 {
                     gr.FillEllipse(bSelected, (float)(item.X * scale - (scale + rad) / 2), (float)(item.Y * scale - (scale + rad) / 2), rad, rad);
                 }
-                else if (item.C == 1)
+                else if (item.Degree == 1)
                 {
                     gr.FillEllipse(bSingle, (float)(item.X * scale - (scale + rad) / 2), (float)(item.Y * scale - (scale + rad) / 2), rad, rad);
                 }
-                else if (item.C == 2)
+                else if (item.Degree == 2)
                 {
                     gr.FillEllipse(bDouble, (float)(item.X * scale - (scale + rad) / 2), (float)(item.Y * scale - (scale + rad) / 2), rad, rad);
                 }
-                else if (item.C == 3)
+                else if (item.Degree == 3)
                 {
                     gr.FillEllipse(bTriple, (float)(item.X * scale - (scale + rad) / 2), (float)(item.Y * scale - (scale + rad) / 2), rad, rad);
                 }
-                else if (item.C == 4)
+                else if (item.Degree == 4)
                 {
                     gr.FillEllipse(bQuad, (float)(item.X * scale - (scale + rad) / 2), (float)(item.Y * scale - (scale + rad) / 2), rad, rad);
                 }
@@ -1025,7 +1025,7 @@ namespace Img4Dat
         }
 
         /// <summary>
-        /// Turns the selected edge between two points with C of 2 into a sharp corner. The
+        /// Turns the selected edge between two points with Degree of 2 into a sharp corner. The
         /// neighbouring edges are extended to their intersection, A moves there, B's outer edge is
         /// reattached to A, and B and the joining edge are removed. Any failed precondition takes
         /// back the undo entry.
@@ -1039,7 +1039,7 @@ namespace Img4Dat
                 Point pointA = selectedPoints[0];
                 Point pointB = selectedPoints[1];
 
-                if (pointA.C != 2 || pointB.C != 2)
+                if (pointA.Degree != 2 || pointB.Degree != 2)
                 {
                     undo.Remove(undo.Last());
                     return;
@@ -1595,9 +1595,9 @@ namespace Img4Dat
                 toDelep2.Add(e.P2);
             }
 
-            // Points with the lowest C go first, so chains are removed from their loose ends
+            // Points with the lowest Degree go first, so chains are removed from their loose ends
             // inward.
-            toDelep2 = toDelep2.OrderBy(x => x.C).ToList();
+            toDelep2 = toDelep2.OrderBy(x => x.Degree).ToList();
             foreach (var e in toDelep2)
             {
                 otherGraph.DeleteUnclosedPath(e);
@@ -1829,7 +1829,7 @@ namespace Img4Dat
             }
 
             
-            toDelep2 = toDelep2.OrderBy(x => x.C).ToList();
+            toDelep2 = toDelep2.OrderBy(x => x.Degree).ToList();
             foreach (var tos in toDelep2)
             {
                 other.DeleteUnclosedPath(tos);
@@ -1837,22 +1837,22 @@ namespace Img4Dat
         }
 
         /// <summary>
-        /// Removes the only edge of a point with C of 1 and continues into any end that has become
+        /// Removes the only edge of a point with Degree of 1 and continues into any end that has become
         /// a loose end, so a whole dangling chain disappears. The points themselves stay in Points.
         /// </summary>
         private void DeleteUnclosedPath(Point p)
         {
-            if (p.C == 1)
+            if (p.Degree == 1)
             {
                 var edge = p.Edges[0];
 
                 Edges.Remove(edge);
 
-                if (edge.P1.C == 1)
+                if (edge.P1.Degree == 1)
                 {
                     DeleteUnclosedPath(edge.P1);
                 }
-                if (edge.P2.C == 1)
+                if (edge.P2.Degree == 1)
                 {
                     DeleteUnclosedPath(edge.P2);
                 }

@@ -242,9 +242,9 @@ namespace Img4Dat
                 toBeDeletedPoints.Add(edge.P2);
             }
 
-            // The sort keys are read once. Pruning can lower C of later points, and
-            // DeleteUnclosedPath checks C again when it reaches each one.
-            toBeDeletedPoints = toBeDeletedPoints.OrderBy(x => x.C).ToList();
+            // The sort keys are read once. Pruning can lower Degree of later points, and
+            // DeleteUnclosedPath checks Degree again when it reaches each one.
+            toBeDeletedPoints = toBeDeletedPoints.OrderBy(x => x.Degree).ToList();
             foreach (Point p in toBeDeletedPoints)
             {
                 otherGraph.Cutter.DeleteUnclosedPath(p);
@@ -419,7 +419,7 @@ namespace Img4Dat
                 }
             }
             // These are end points of split other edges; only those left with one edge are pruned.
-            toBeDeleted = toBeDeleted.OrderBy(x => x.C).ToList();
+            toBeDeleted = toBeDeleted.OrderBy(x => x.Degree).ToList();
             foreach (Point p in toBeDeleted)
             {
                 other.Cutter.DeleteUnclosedPath(p);
@@ -429,16 +429,16 @@ namespace Img4Dat
         /// <summary>
         /// Removes the only edge of a point that has one edge, then follows the path while the next
         /// point is also left with one edge. Points stay in Points. The recursion ends only if
-        /// removing an edge lowers C of its end points.
+        /// removing an edge lowers Degree of its end points.
         /// </summary>
         internal void DeleteUnclosedPath(Point p)
         {
-            if (p.C == 1)
+            if (p.Degree == 1)
             {
                 Edge e = p.Edges[0];
                 Edges.Remove(e);
-                if (e.P1.C == 1) DeleteUnclosedPath(e.P1);
-                if (e.P2.C == 1) DeleteUnclosedPath(e.P2);
+                if (e.P1.Degree == 1) DeleteUnclosedPath(e.P1);
+                if (e.P2.Degree == 1) DeleteUnclosedPath(e.P2);
             }
         }
     }

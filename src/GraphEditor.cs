@@ -29,24 +29,24 @@ namespace Img4Dat
         private PointList selectedPoints => selection.SelectedPoints;
 
         /// <summary>
-        /// Handles points in ascending order of C, read once when the loop starts; each point is
-        /// then treated by its current C. Points with three or more edges are left unchanged.
+        /// Handles points in ascending order of Degree, read once when the loop starts; each point is
+        /// then treated by its current Degree. Points with three or more edges are left unchanged.
         /// </summary>
         internal void DeletePoints(IList<Point> toDeletePoints)
         {
-            foreach (Point p in toDeletePoints.OrderBy(o => o.C))
+            foreach (Point p in toDeletePoints.OrderBy(o => o.Degree))
             {
-                if (p.C == 2)
+                if (p.Degree == 2)
                 {
                     RemovePointWithTwoEdges(p);
                 }
-                else if (p.C == 1)
+                else if (p.Degree == 1)
                 {
                     // The point's only edge goes with it.
                     Edges.Remove(p.Edges[0]);
                     Points.Remove(p);
                 }
-                else if (p.C == 0)
+                else if (p.Degree == 0)
                 {
 
                     Points.Remove(p);
@@ -120,7 +120,7 @@ namespace Img4Dat
 
         public bool CanAddPointBetweenTwoSelectedPoints => selectedPoints.Count == 2 && selectedPoints[0].IsConnectedTo(selectedPoints[1]);
 
-        public bool CanMakePike => selectedPoints.Count == 2 && selectedPoints[0].C == 2 && selectedPoints[1].C == 2 && selectedPoints[0].IsConnectedTo(selectedPoints[1]);
+        public bool CanMakePike => selectedPoints.Count == 2 && selectedPoints[0].Degree == 2 && selectedPoints[1].Degree == 2 && selectedPoints[0].IsConnectedTo(selectedPoints[1]);
 
         /// <summary>
         /// The first selected point survives and moves to the mean of all selected points: (0,0)
@@ -225,7 +225,7 @@ namespace Img4Dat
                     idx = Edges.findEdge(loeEdge.P2, lbeEdge.P2, out neEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P2.C == 2 && lbeEdge.P2.C == 2)
+                        if (loeEdge.P2.Degree == 2 && lbeEdge.P2.Degree == 2)
                         {
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
@@ -240,7 +240,7 @@ namespace Img4Dat
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
                             // Degrees are read after the two edges at p have been removed.
-                            if (neEdge.P1.C < 2 || neEdge.P2.C < 2)
+                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(neEdge);
                             }
@@ -258,11 +258,11 @@ namespace Img4Dat
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.C < 2)
+                            if (neEdge.P1.Degree < 2)
                             {
                                 Points.Remove(neEdge.P1);
                             }
-                            if (neEdge.P2.C < 2)
+                            if (neEdge.P2.Degree < 2)
                             {
                                 Points.Remove(neEdge.P2);
                                 return;
@@ -290,7 +290,7 @@ namespace Img4Dat
                     idx = Edges.findEdge(loeEdge.P2, lbeEdge.P1, out neEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P2.C == 2 && lbeEdge.P1.C == 2)
+                        if (loeEdge.P2.Degree == 2 && lbeEdge.P1.Degree == 2)
                         {
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
@@ -304,7 +304,7 @@ namespace Img4Dat
                         {
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
-                            if (neEdge.P1.C < 2 || neEdge.P2.C < 2)
+                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(neEdge);
                             }
@@ -320,11 +320,11 @@ namespace Img4Dat
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.C < 2)
+                            if (neEdge.P1.Degree < 2)
                             {
                                 Points.Remove(neEdge.P1);
                             }
-                            if (neEdge.P2.C < 2)
+                            if (neEdge.P2.Degree < 2)
                             {
                                 Points.Remove(neEdge.P2);
                                 return;
@@ -352,7 +352,7 @@ namespace Img4Dat
                     idx = Edges.findEdge(loeEdge.P1, lbeEdge.P2, out neEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P1.C == 2 && lbeEdge.P2.C == 2)
+                        if (loeEdge.P1.Degree == 2 && lbeEdge.P2.Degree == 2)
                         {
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
@@ -366,7 +366,7 @@ namespace Img4Dat
                         {
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
-                            if (neEdge.P1.C < 2 || neEdge.P2.C < 2)
+                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(neEdge);
                             }
@@ -382,11 +382,11 @@ namespace Img4Dat
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.C < 2)
+                            if (neEdge.P1.Degree < 2)
                             {
                                 Points.Remove(neEdge.P1);
                             }
-                            if (neEdge.P2.C < 2)
+                            if (neEdge.P2.Degree < 2)
                             {
                                 Points.Remove(neEdge.P2);
                                 return;
@@ -414,7 +414,7 @@ namespace Img4Dat
                     idx = Edges.findEdge(loeEdge.P1, lbeEdge.P1, out neEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P1.C == 2 && lbeEdge.P1.C == 2)
+                        if (loeEdge.P1.Degree == 2 && lbeEdge.P1.Degree == 2)
                         {
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
@@ -428,7 +428,7 @@ namespace Img4Dat
                         {
                             Edges.Remove(loeEdge);
                             Edges.Remove(lbeEdge);
-                            if (neEdge.P1.C < 2 || neEdge.P2.C < 2)
+                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
                             {
                                 Edges.Remove(neEdge);
                             }
@@ -444,11 +444,11 @@ namespace Img4Dat
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.C < 2)
+                            if (neEdge.P1.Degree < 2)
                             {
                                 Points.Remove(neEdge.P1);
                             }
-                            if (neEdge.P2.C < 2)
+                            if (neEdge.P2.Degree < 2)
                             {
                                 Points.Remove(neEdge.P2);
                                 return;
@@ -485,7 +485,7 @@ namespace Img4Dat
                 Point p1 = selectedPoints[0];
                 Point p2 = selectedPoints[1];
 
-                if (p1.C != 2 || p2.C != 2)
+                if (p1.Degree != 2 || p2.Degree != 2)
                 {
                     graph.DropLastUndo();
                     return;

@@ -28,7 +28,7 @@ namespace Img4Dat
             {
                 // Points without edges are drawn blue before the selection check, so they never
                 // show as selected.
-                if (p.C < 1)
+                if (p.Degree < 1)
                 {
                     gr.FillEllipse(bSingle,
                         (float)((p.X) * scale - (scale + ballSize) / 2.0),
@@ -49,28 +49,28 @@ namespace Img4Dat
 
                 // Points with one edge are blue, two red, three purple, four dark red, and more
                 // than four blue.
-                if (p.C == 1)
+                if (p.Degree == 1)
                 {
                     gr.FillEllipse(bSingle,
                         (float)((p.X) * scale - (scale + ballSize) / 2.0),
                         (float)((p.Y) * scale - (scale + ballSize) / 2.0),
                         ballSize, ballSize);
                 }
-                else if (p.C == 2)
+                else if (p.Degree == 2)
                 {
                     gr.FillEllipse(bfloat,
                         (float)((p.X) * scale - (scale + ballSize) / 2.0),
                         (float)((p.Y) * scale - (scale + ballSize) / 2.0),
                         ballSize, ballSize);
                 }
-                else if (p.C == 3)
+                else if (p.Degree == 3)
                 {
                     gr.FillEllipse(bTriple,
                         (float)((p.X) * scale - (scale + ballSize) / 2.0),
                         (float)((p.Y) * scale - (scale + ballSize) / 2.0),
                         ballSize, ballSize);
                 }
-                else if (p.C == 4)
+                else if (p.Degree == 4)
                 {
                     gr.FillEllipse(bQuad,
                         (float)((p.X) * scale - (scale + ballSize) / 2.0),

@@ -57,7 +57,7 @@ namespace Img4Dat
 			get
 			{
 				List<Point> ordered;
-				return (selectedPoints.Count == 1 && selectedPoints[0].C == 2) ||
+				return (selectedPoints.Count == 1 && selectedPoints[0].Degree == 2) ||
 					(selectedPoints.Count > 2 && IsSelectionAChain(out ordered));
 			}
 		}
@@ -250,7 +250,7 @@ namespace Img4Dat
 		/// <param name="elements"></param>
 		private void replaceCircle(int elements)
 		{
-			if (selectedPoints[0].C == 2)
+			if (selectedPoints[0].Degree == 2)
 			{
 				// Undo is pushed before the search, so it has to be dropped again when no closed
 				// path is found.

@@ -17,7 +17,7 @@ namespace Img4Dat
         public double ox, oy, Z;
         bool ad;
         public bool Visited { get => ad; set => ad = value; }
-        public int C => edges.Count;
+        public int Degree => edges.Count;
         private List<Edge> edges = new List<Edge>();
         public List<Edge> Edges { get => edges; set => edges = value; }
         public Point(double x, double y)

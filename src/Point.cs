@@ -53,7 +53,7 @@ public class Point : IEquatable<Point>
     /// <summary>
     /// Number of attached edges, i.e. the point's degree.
     /// </summary>
-    public int C => edges.Count;
+    public int Degree => edges.Count;
 
     public List<Edge> Edges
     {

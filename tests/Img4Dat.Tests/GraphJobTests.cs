@@ -70,7 +70,7 @@ public class GraphJobTests
         Assert.Equal(graph.Points.Select(At), loaded.Points.Select(At));
         Assert.Equal(graph.Edges.Select(e => (At(e.P1), At(e.P2), e.Left, e.Right)),
             loaded.Edges.Select(e => (At(e.P1), At(e.P2), e.Left, e.Right)));
-        Assert.Equal(2, loaded.Points[1].C);
+        Assert.Equal(2, loaded.Points[1].Degree);
     }
 
     [Fact]
@@ -142,7 +142,7 @@ public class GraphJobTests
     /// <summary>Each point has two edges, by its own count and by the graph's, and each edge ends at points of the graph.</summary>
     private static void AssertClosedOutline(Graph graph)
     {
-        Assert.All(graph.Points, p => Assert.Equal((2, 2), (p.C, graph.Edges.Count(e => e.P1 == p || e.P2 == p))));
+        Assert.All(graph.Points, p => Assert.Equal((2, 2), (p.Degree, graph.Edges.Count(e => e.P1 == p || e.P2 == p))));
         Assert.All(graph.Edges, e => Assert.True(graph.Points.Any(p => p == e.P1) && graph.Points.Any(p => p == e.P2)));
     }
 

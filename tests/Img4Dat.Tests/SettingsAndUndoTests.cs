@@ -40,7 +40,7 @@ public class SettingsAndUndoTests
         Assert.Equal(new[] { (0f, 0f), (5f, 3f), (10f, 0f) }, graph.Points.Select(p => (p.X, p.Y)));
         Assert.Equal(2, graph.Edges.Count);
         Assert.All(graph.Edges, e => Assert.Contains(e.P1, graph.Points));
-        Assert.Equal(2, graph.Points[1].C);
+        Assert.Equal(2, graph.Points[1].Degree);
         Assert.Equal(graph.Points, graph.Selection.SelectedPoints);
         Assert.All(graph.Selection.SelectedPoints, p => Assert.Contains(graph.Points, q => ReferenceEquals(p, q)));
     }
