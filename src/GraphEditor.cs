@@ -69,16 +69,16 @@ namespace Img4Dat
             shortestPath.Add(selectedPoints[0]);
             Edge nextEdge = null;
 
-            int ccInt = Edges.findEdge(pointAhead, out nextEdge);
+            int pointEnd = Edges.findEdge(pointAhead, out nextEdge);
             for (int n = 0; n < Edges.Count; n++)
             {
-                if (ccInt == 0)
+                if (pointEnd == 0)
                 {
                     // Sackgasse 
                     return null;
                 }
 
-                if (ccInt == 1)
+                if (pointEnd == 1)
                 {
                     // es muss an der P2 die Verbindung weitergehen
                     if (nextEdge.P2 == selectedPoints[0])
@@ -91,7 +91,7 @@ namespace Img4Dat
                     pointBefore = pointAhead;
                     pointAhead = nextEdge.P2;
                 }
-                else if (ccInt == 2)
+                else if (pointEnd == 2)
                 {
                     // es muss an der P1 die Verbindung weitergehen
                     if (nextEdge.P1 == selectedPoints[0])
@@ -108,7 +108,7 @@ namespace Img4Dat
                 {
                     return null;
                 }
-                ccInt = Edges.findOtherEdge(pointAhead, pointBefore, out nextEdge);
+                pointEnd = Edges.findOtherEdge(pointAhead, pointBefore, out nextEdge);
             }
 
             return shortestPath;
@@ -208,63 +208,63 @@ namespace Img4Dat
         /// three edges form a triangle. When A and B both have two edges, the triangle and its
         /// points are removed. Otherwise the two edges at p go; the third edge also goes if one of
         /// its ends is left with fewer than two edges, or else it takes the colour of the removed
-        /// side, and leftover points are removed. If A and B are not connected, lbeEdge is removed
-        /// and loeEdge is stretched to B. When both edges join p to the same neighbour, nothing
+        /// side, and leftover points are removed. If A and B are not connected, edge1 is removed
+        /// and edge0 is stretched to B. When both edges join p to the same neighbour, nothing
         /// changes.
         /// </summary>
         internal void RemovePointWithTwoEdges(Point p)
         {
             int idx;
-            Edge loeEdge = p.Edges[0];
-            Edge lbeEdge = p.Edges[1];
-            if (loeEdge.P1 == lbeEdge.P1)
+            Edge edge0 = p.Edges[0];
+            Edge edge1 = p.Edges[1];
+            if (edge0.P1 == edge1.P1)
             {
-                if (loeEdge.P2 != lbeEdge.P2)
+                if (edge0.P2 != edge1.P2)
                 {
-                    Edge neEdge = null;
-                    idx = Edges.findEdge(loeEdge.P2, lbeEdge.P2, out neEdge);
+                    Edge otherEdge = null;
+                    idx = Edges.findEdge(edge0.P2, edge1.P2, out otherEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P2.Degree == 2 && lbeEdge.P2.Degree == 2)
+                        if (edge0.P2.Degree == 2 && edge1.P2.Degree == 2)
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
-                            Edges.Remove(neEdge);
-                            Points.Remove(loeEdge.P1);
-                            Points.Remove(loeEdge.P2);
-                            Points.Remove(lbeEdge.P2);
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
+                            Edges.Remove(otherEdge);
+                            Points.Remove(edge0.P1);
+                            Points.Remove(edge0.P2);
+                            Points.Remove(edge1.P2);
                             return;
                         }
                         else
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
                             // Degrees are read after the two edges at p have been removed.
-                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
-                                Edges.Remove(neEdge);
+                                Edges.Remove(otherEdge);
                             }
                             else
                             {
-                                // idx from findEdge decides whether Right or Left takes loeEdge's
+                                // idx from findEdge decides whether Right or Left takes edge0's
                                 // colour.
                                 if (idx == 1)
                                 {
-                                    neEdge.Right = loeEdge.Left;
+                                    otherEdge.Right = edge0.Left;
                                 }
                                 else
                                 {
-                                    neEdge.Left = loeEdge.Left;
+                                    otherEdge.Left = edge0.Left;
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.Degree < 2)
+                            if (otherEdge.P1.Degree < 2)
                             {
-                                Points.Remove(neEdge.P1);
+                                Points.Remove(otherEdge.P1);
                             }
-                            if (neEdge.P2.Degree < 2)
+                            if (otherEdge.P2.Degree < 2)
                             {
-                                Points.Remove(neEdge.P2);
+                                Points.Remove(otherEdge.P2);
                                 return;
                             }
                             else
@@ -273,60 +273,60 @@ namespace Img4Dat
                     }
                     else
                     {
-                        loeEdge.P1 = lbeEdge.P2;
-                        loeEdge.P1.Edges = lbeEdge.P2.Edges;
-                        Edges.Remove(lbeEdge);
+                        edge0.P1 = edge1.P2;
+                        edge0.P1.Edges = edge1.P2.Edges;
+                        Edges.Remove(edge1);
                         Points.Remove(p);
-                        loeEdge.P1.Edges.Add(loeEdge);
+                        edge0.P1.Edges.Add(edge0);
                         return;
                     }
                 }
             }
-            else if (loeEdge.P1 == lbeEdge.P2)
+            else if (edge0.P1 == edge1.P2)
             {
-                if (loeEdge.P2 != lbeEdge.P1)
+                if (edge0.P2 != edge1.P1)
                 {
-                    Edge neEdge = null;
-                    idx = Edges.findEdge(loeEdge.P2, lbeEdge.P1, out neEdge);
+                    Edge otherEdge = null;
+                    idx = Edges.findEdge(edge0.P2, edge1.P1, out otherEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P2.Degree == 2 && lbeEdge.P1.Degree == 2)
+                        if (edge0.P2.Degree == 2 && edge1.P1.Degree == 2)
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
-                            Edges.Remove(neEdge);
-                            Points.Remove(loeEdge.P1);
-                            Points.Remove(loeEdge.P2);
-                            Points.Remove(lbeEdge.P1);
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
+                            Edges.Remove(otherEdge);
+                            Points.Remove(edge0.P1);
+                            Points.Remove(edge0.P2);
+                            Points.Remove(edge1.P1);
                             return;
                         }
                         else
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
-                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
-                                Edges.Remove(neEdge);
+                                Edges.Remove(otherEdge);
                             }
                             else
                             {
                                 if (idx == 1)
                                 {
-                                    neEdge.Right = loeEdge.Left;
+                                    otherEdge.Right = edge0.Left;
                                 }
                                 else
                                 {
-                                    neEdge.Left = loeEdge.Left;
+                                    otherEdge.Left = edge0.Left;
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.Degree < 2)
+                            if (otherEdge.P1.Degree < 2)
                             {
-                                Points.Remove(neEdge.P1);
+                                Points.Remove(otherEdge.P1);
                             }
-                            if (neEdge.P2.Degree < 2)
+                            if (otherEdge.P2.Degree < 2)
                             {
-                                Points.Remove(neEdge.P2);
+                                Points.Remove(otherEdge.P2);
                                 return;
                             }
                             else
@@ -335,60 +335,60 @@ namespace Img4Dat
                     }
                     else
                     {
-                        loeEdge.P1 = lbeEdge.P1;
-                        loeEdge.P1.Edges = lbeEdge.P1.Edges;
-                        Edges.Remove(lbeEdge);
+                        edge0.P1 = edge1.P1;
+                        edge0.P1.Edges = edge1.P1.Edges;
+                        Edges.Remove(edge1);
                         Points.Remove(p);
-                        loeEdge.P1.Edges.Add(loeEdge);
+                        edge0.P1.Edges.Add(edge0);
                         return;
                     }
                 }
             }
-            else if (loeEdge.P2 == lbeEdge.P1)
+            else if (edge0.P2 == edge1.P1)
             {
-                if (loeEdge.P1 != lbeEdge.P2)
+                if (edge0.P1 != edge1.P2)
                 {
-                    Edge neEdge = null;
-                    idx = Edges.findEdge(loeEdge.P1, lbeEdge.P2, out neEdge);
+                    Edge otherEdge = null;
+                    idx = Edges.findEdge(edge0.P1, edge1.P2, out otherEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P1.Degree == 2 && lbeEdge.P2.Degree == 2)
+                        if (edge0.P1.Degree == 2 && edge1.P2.Degree == 2)
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
-                            Edges.Remove(neEdge);
-                            Points.Remove(loeEdge.P1);
-                            Points.Remove(loeEdge.P2);
-                            Points.Remove(lbeEdge.P2);
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
+                            Edges.Remove(otherEdge);
+                            Points.Remove(edge0.P1);
+                            Points.Remove(edge0.P2);
+                            Points.Remove(edge1.P2);
                             return;
                         }
                         else
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
-                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
-                                Edges.Remove(neEdge);
+                                Edges.Remove(otherEdge);
                             }
                             else
                             {
                                 if (idx == 1)
                                 {
-                                    neEdge.Right = loeEdge.Right;
+                                    otherEdge.Right = edge0.Right;
                                 }
                                 else
                                 {
-                                    neEdge.Left = loeEdge.Right;
+                                    otherEdge.Left = edge0.Right;
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.Degree < 2)
+                            if (otherEdge.P1.Degree < 2)
                             {
-                                Points.Remove(neEdge.P1);
+                                Points.Remove(otherEdge.P1);
                             }
-                            if (neEdge.P2.Degree < 2)
+                            if (otherEdge.P2.Degree < 2)
                             {
-                                Points.Remove(neEdge.P2);
+                                Points.Remove(otherEdge.P2);
                                 return;
                             }
                             else
@@ -397,60 +397,60 @@ namespace Img4Dat
                     }
                     else
                     {
-                        loeEdge.P2 = lbeEdge.P2;
-                        loeEdge.P2.Edges = lbeEdge.P2.Edges;
-                        Edges.Remove(lbeEdge);
+                        edge0.P2 = edge1.P2;
+                        edge0.P2.Edges = edge1.P2.Edges;
+                        Edges.Remove(edge1);
                         Points.Remove(p);
-                        loeEdge.P2.Edges.Add(loeEdge);
+                        edge0.P2.Edges.Add(edge0);
                         return;
                     }
                 }
             }
-            else if (loeEdge.P2 == lbeEdge.P2)
+            else if (edge0.P2 == edge1.P2)
             {
-                if (loeEdge.P1 != lbeEdge.P1)
+                if (edge0.P1 != edge1.P1)
                 {
-                    Edge neEdge = null;
-                    idx = Edges.findEdge(loeEdge.P1, lbeEdge.P1, out neEdge);
+                    Edge otherEdge = null;
+                    idx = Edges.findEdge(edge0.P1, edge1.P1, out otherEdge);
                     if (idx != 0)
                     {
-                        if (loeEdge.P1.Degree == 2 && lbeEdge.P1.Degree == 2)
+                        if (edge0.P1.Degree == 2 && edge1.P1.Degree == 2)
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
-                            Edges.Remove(neEdge);
-                            Points.Remove(loeEdge.P1);
-                            Points.Remove(loeEdge.P2);
-                            Points.Remove(lbeEdge.P1);
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
+                            Edges.Remove(otherEdge);
+                            Points.Remove(edge0.P1);
+                            Points.Remove(edge0.P2);
+                            Points.Remove(edge1.P1);
                             return;
                         }
                         else
                         {
-                            Edges.Remove(loeEdge);
-                            Edges.Remove(lbeEdge);
-                            if (neEdge.P1.Degree < 2 || neEdge.P2.Degree < 2)
+                            Edges.Remove(edge0);
+                            Edges.Remove(edge1);
+                            if (otherEdge.P1.Degree < 2 || otherEdge.P2.Degree < 2)
                             {
-                                Edges.Remove(neEdge);
+                                Edges.Remove(otherEdge);
                             }
                             else
                             {
                                 if (idx == 1)
                                 {
-                                    neEdge.Right = loeEdge.Right;
+                                    otherEdge.Right = edge0.Right;
                                 }
                                 else
                                 {
-                                    neEdge.Left = loeEdge.Right;
+                                    otherEdge.Left = edge0.Right;
                                 }
                             }
                             Points.Remove(p);
-                            if (neEdge.P1.Degree < 2)
+                            if (otherEdge.P1.Degree < 2)
                             {
-                                Points.Remove(neEdge.P1);
+                                Points.Remove(otherEdge.P1);
                             }
-                            if (neEdge.P2.Degree < 2)
+                            if (otherEdge.P2.Degree < 2)
                             {
-                                Points.Remove(neEdge.P2);
+                                Points.Remove(otherEdge.P2);
                                 return;
                             }
                             else
@@ -459,11 +459,11 @@ namespace Img4Dat
                     }
                     else
                     {
-                        loeEdge.P2 = lbeEdge.P1;
-                        loeEdge.P2.Edges = lbeEdge.P1.Edges;
-                        Edges.Remove(lbeEdge);
+                        edge0.P2 = edge1.P1;
+                        edge0.P2.Edges = edge1.P1.Edges;
+                        Edges.Remove(edge1);
                         Points.Remove(p);
-                        loeEdge.P2.Edges.Add(loeEdge);
+                        edge0.P2.Edges.Add(edge0);
                     }
                 }
             }

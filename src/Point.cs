@@ -161,8 +161,8 @@ public class Point : IEquatable<Point>
 
     public static Point operator -(Point a)
     {
-        Vector2 random = -a.v;
-        return new Point(random.X, random.Y);
+        Vector2 negated = -a.v;
+        return new Point(negated.X, negated.Y);
     }
 
     public static float Distance(Point a, Point b)

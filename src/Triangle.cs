@@ -123,24 +123,24 @@ namespace Img4Dat
         {
             Point v1 = new Point(P2.X - P1.X, P2.Y - P1.Y);
             Point v2 = new Point(p.X - P1.X, p.Y - P1.Y);
-            double flag12 = v1.X * v2.Y - v1.Y * v2.X;
-            if (flag12 > 0.0001) return -3;
+            double cross12 = v1.X * v2.Y - v1.Y * v2.X;
+            if (cross12 > 0.0001) return -3;
 
             Point v3 = new Point(P3.X - P2.X, P3.Y - P2.Y);
             Point v4 = new Point(p.X - P2.X, p.Y - P2.Y);
-            double flag23 = v3.X * v4.Y - v3.Y * v4.X;
-            if (flag23 > 0.0001) return -1;
+            double cross23 = v3.X * v4.Y - v3.Y * v4.X;
+            if (cross23 > 0.0001) return -1;
 
             Point v5 = new Point(P1.X - P3.X, P1.Y - P3.Y);
             Point v6 = new Point(p.X - P3.X, p.Y - P3.Y);
-            double flag31 = v5.X * v6.Y - v5.Y * v6.X;
-            if (flag31 > 0.0001) return -2;
+            double cross31 = v5.X * v6.Y - v5.Y * v6.X;
+            if (cross31 > 0.0001) return -2;
 
             // Reached only when no cross exceeds 0.0001, so a value above -0.0001 means p is
             // within tolerance of that side.
-            if (flag12 > -0.0001) return 3;
-            if (flag23 > -0.0001) return 1;
-            if (flag31 > -0.0001) return 2;
+            if (cross12 > -0.0001) return 3;
+            if (cross23 > -0.0001) return 1;
+            if (cross31 > -0.0001) return 2;
 
             return 0;
         }

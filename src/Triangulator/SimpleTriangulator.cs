@@ -604,8 +604,8 @@ namespace Img4Dat.Triangulator
             else if (t2.T3 == t1) { np = t2.P3; n1 = t2.T1; n2 = t2.T2; ne2 = t2.E1; ne3 = t2.E2; }
 
             bool needSwap = false;
-            var tmp = findHardEdge(rp, np);
-            var cut = hardEdgeFromPoint.Cut(tmp);
+            var diagonal = findHardEdge(rp, np);
+            var cut = hardEdgeFromPoint.Cut(diagonal);
             // A swap would put in the diagonal rp–np. If the hard edge crosses that too, the pair
             // is left alone and the walk goes on through t2's other two sides instead.
             if (Math.Abs(cut) != 1)
@@ -929,15 +929,15 @@ namespace Img4Dat.Triangulator
                 return false;
             }
 
-            var tmp = findHardEdge(rp, lp);
+            var diagonal = findHardEdge(rp, lp);
             // Flips only when the new diagonal rp–lp properly crosses the old shared side, that is
             // when the quad is convex; otherwise nothing changes and false is returned. Afterwards
             // t1 = (ln, rp, lp) and t2 = (rn, lp, rp), with the new diagonal as E1 of both and
             // each as the other's T1.
-            if (Math.Abs(ne.Cut(tmp)) == 1)
+            if (Math.Abs(ne.Cut(diagonal)) == 1)
             {
                 log.Info(pre + "Swap can be done ");
-                ne = tmp;
+                ne = diagonal;
                 t1.P1 = ln;
                 t1.P2 = rp;
                 t1.P3 = lp;
