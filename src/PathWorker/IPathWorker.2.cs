@@ -1,7 +1,7 @@
 namespace Img4Dat.PathWorker {
     public interface IPathWorker {
         /// <summary>
-        /// HalveSingeStepsPathWorker returns a new collection and leaves its input unchanged.
+        /// HalveSingleStepsPathWorker returns a new collection and leaves its input unchanged.
         /// </summary>
         PolygonPaths DoWork(PolygonPaths polygonPath);
     }

@@ -3,7 +3,7 @@ namespace Img4Dat.PathWorker {
     /// Softens stair-step outlines: one-pixel steps are halved, and a longer run that follows a
     /// halved step ends at its midpoint.
     /// </summary>
-    public class HalveSingeStepsPathWorker : IPathWorker {
+    public class HalveSingleStepsPathWorker : IPathWorker {
         public PolygonPaths DoWork(PolygonPaths paths) {
             PolygonPaths result = new PolygonPaths();
             for(int j = 0; j < paths.Count; j++) {
