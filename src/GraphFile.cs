@@ -24,7 +24,7 @@ namespace Img4Dat
                 sr.WriteLine("0 Name: " + Path.GetFileName(fileName));
                 sr.WriteLine("0 Author: Img4Dat [Img4Dat]");
                 sr.WriteLine("0 !LDRAW_ORG Unofficial_Pattern_Edges");
-                sr.WriteLine("0 !LICENSE Licensed under CC BY 4.0 : see CAreadme.txt");
+                sr.WriteLine(LDrawFormat.LicenseLine);
                 sr.WriteLine("");
                 sr.WriteLine("0 BFC CERTIFY CCW");
                 sr.WriteLine("");
