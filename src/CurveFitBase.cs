@@ -405,9 +405,9 @@ namespace Img4Dat
 
             for (int i = 1; i < nInnerPts; ++i)
             {
-                Point ptOrigial = pts[first + i];
+                Point ptOriginal = pts[first + i];
                 Point ptCurve = curve.Sample(u[i]);
-                double sqError = Point.DistanceSquared(ptOrigial, ptCurve);
+                double sqError = Point.DistanceSquared(ptOriginal, ptCurve);
                 if (sqError > sqMaxError)
                 {
                     sqMaxError = sqError;

@@ -143,13 +143,13 @@ public class QuantizationService
         }
         destinationImage.UnlockBits(data);
 
-        var colorPallet = destinationImage.Palette;
+        var palette = destinationImage.Palette;
         // Only the first colors.Count entries are set; the rest keep the bitmap's defaults.
         for (int i = 0; i < colors.Count; i++)
         {
-            colorPallet.Entries[i] = (colors[i]);
+            palette.Entries[i] = (colors[i]);
         }
-        destinationImage.Palette = colorPallet;
+        destinationImage.Palette = palette;
 
         pictureBoxDestination.Image?.Dispose();
         pictureBoxDestination.Image = destinationImage;

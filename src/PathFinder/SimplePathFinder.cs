@@ -360,7 +360,7 @@ public class SimplePathFinder
     {
     }
 
-    #region Preapare Graph
+    #region Prepare Graph
 
     public Graph CreateGraph(ByteMatrix matrix)
     {
