@@ -48,10 +48,10 @@ namespace Img4Dat
         /// <summary>
         /// First argument is the column, second the row.
         /// </summary>
-        public byte this[int width, int height]
+        public byte this[int x, int y]
         {
-            get { return Matrix[width + height*Width]; }
-            set { Matrix[width + height*Width] = value; }
+            get { return Matrix[x + y*Width]; }
+            set { Matrix[x + y*Width] = value; }
         }
 
         public void RecolorPixel(int x, int y, byte drawColorIndex)

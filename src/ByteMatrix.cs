@@ -47,15 +47,15 @@ namespace Img4Dat
         /// Only the flat index is range-checked, so an x of Width or more reads or writes the start
         /// of the next row.
         /// </summary>
-        public byte this[int width, int height]
+        public byte this[int x, int y]
         {
             get
             {
-                return Matrix[width + height * Width];
+                return Matrix[x + y * Width];
             }
             set
             {
-                Matrix[width + height * Width] = value;
+                Matrix[x + y * Width] = value;
             }
         }
 

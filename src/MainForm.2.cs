@@ -468,7 +468,7 @@ namespace Img4Dat
                     bakRqAreas.Add(entry.Key, new List<Byte>(entry.Value));
                 }
                 SimpleQuantizer simpleQuantizer = new SimpleQuantizer(pictureBox1.Image);
-                simpleQuantizer.Pallet = colors;
+                simpleQuantizer.Palette = colors;
                 simpleQuantizer.DestMatrix = byteMatrix;
                 // Each cell of the clicked area is added to rqAreas under its key. Repeated clicks
                 // build up in rqAreas until a palette change clears it.
@@ -553,7 +553,7 @@ namespace Img4Dat
         {
             rqAreas.Clear();
             SimpleQuantizer simpleQuantizer = new SimpleQuantizer(pictureBox1.Image);
-            simpleQuantizer.Pallet = colors;
+            simpleQuantizer.Palette = colors;
             simpleQuantizer.Quantize();
             byteMatrix = simpleQuantizer.DestMatrix;
             SimpleGapFinder simpleGapFinder = new SimpleGapFinder();

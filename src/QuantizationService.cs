@@ -105,7 +105,7 @@ public class QuantizationService
     private void QuantizeImage()
     {
         var simpleQuantizer = new SimpleQuantizer(pictureBoxSource.Image);
-        simpleQuantizer.Pallet = this.colors;
+        simpleQuantizer.Palette = this.colors;
         simpleQuantizer.Quantize();
         byteMatrix = simpleQuantizer.DestMatrix;
 
@@ -173,7 +173,7 @@ public class QuantizationService
             return;
         CreateUndo("Re-quantize area");
         var simpleQuantizer = new SimpleQuantizer(pictureBoxSource.Image);
-        simpleQuantizer.Pallet = colors;
+        simpleQuantizer.Palette = colors;
         simpleQuantizer.DestMatrix = byteMatrix;
 
         // The clicked area is merged into rqAreas, so areas from earlier calls are re-quantized

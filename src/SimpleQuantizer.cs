@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace Img4Dat {
     public class SimpleQuantizer {
-        public List<Color> Pallet { get; set; }
+        public List<Color> Palette { get; set; }
 
         private Dictionary<int,byte> colorLookUpTable;
 
@@ -28,9 +28,9 @@ namespace Img4Dat {
             IntPtr scan0 = bitmapData.Scan0;
 
             //copy pixels to array
-            int PixelSize = bitmap.Width * bitmap.Height;
-            pixels = new int[PixelSize];
-            Marshal.Copy(scan0, pixels, 0, PixelSize);
+            int pixelCount = bitmap.Width * bitmap.Height;
+            pixels = new int[pixelCount];
+            Marshal.Copy(scan0, pixels, 0, pixelCount);
             bitmap.UnlockBits(bitmapData);
 
             // create empty target matrix
@@ -39,7 +39,7 @@ namespace Img4Dat {
 
         public void Quantize() {
             // With fewer than two palette colours, DestMatrix is left as it was.
-            if(Pallet.Count < 2)
+            if(Palette.Count < 2)
                 return;
 
             // Cleared so results from an earlier palette are not reused.
@@ -83,13 +83,13 @@ namespace Img4Dat {
             int smallestDistance = int.MaxValue;
             Color sourceColor = Color.FromArgb(pixelValue);
             byte counter = 0;
-            while (counter < Pallet.Count) {
+            while (counter < Palette.Count) {
                 if(ignor != null && ignor.Contains(counter)) {
                     counter++;
                     continue;
                 }
 
-                Color targetColor = Pallet[counter];
+                Color targetColor = Palette[counter];
                 int deltaR = targetColor.R - sourceColor.R;
                 int deltaG = targetColor.G - sourceColor.G;
                 int deltaB = targetColor.B - sourceColor.B;
