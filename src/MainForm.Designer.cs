@@ -478,7 +478,7 @@ namespace Img4Dat
         Size = new System.Drawing.Size(8 * (cellWidth + gap), 2 * (cellHeight + gap))
       };
 
-      for (int i = 0; i < 16; i++)
+      for (int i = 0; i < QuantizationService.MaxColors; i++)
       {
         PaletteButton button = new PaletteButton
         {
@@ -511,7 +511,7 @@ namespace Img4Dat
       graphUndoButton = IconButton(AppIcon.Undo, "Undo last graph change (Ctrl+Z)", (s, e) => UndoGraph());
       graphHistoryList = CreateHistoryList();
       return CreateHistoryCard("Graph History", graphUndoButton, graphHistoryList,
-        "Undo: button above or Ctrl+Z. Keeps the last 20 steps.");
+        $"Undo: button above or Ctrl+Z. Keeps the last {Graph.MaxUndoSteps} steps.");
     }
 
     private System.Windows.Forms.Control CreateImageHistoryCard()
@@ -519,7 +519,7 @@ namespace Img4Dat
       imageUndoButton = IconButton(AppIcon.Undo, "Undo last image change (Ctrl+U)", (s, e) => UndoImage());
       imageHistoryList = CreateHistoryList();
       return CreateHistoryCard("Image History", imageUndoButton, imageHistoryList,
-        "Undo: button above or Ctrl+U. Keeps the last 20 steps.");
+        $"Undo: button above or Ctrl+U. Keeps the last {QuantizationService.MaxUndoSteps} steps.");
     }
 
     private System.Windows.Forms.ListBox CreateHistoryList()

@@ -18,7 +18,7 @@ namespace Img4Dat
     /// <summary>
     /// One button per palette slot; the palette holds at most 16 colours.
     /// </summary>
-    private readonly List<PaletteButton> buttonColor = new List<PaletteButton>(16);
+    private readonly List<PaletteButton> buttonColor = new List<PaletteButton>(QuantizationService.MaxColors);
         private string? openFile;
         private byte drawColorIndex;
     private PaintTool paintTool = PaintTool.Pencil;
@@ -253,7 +253,7 @@ namespace Img4Dat
 
       imageUndoButton.Enabled = _quantizationService.History.Count > 0;
       SetTextIfChanged(imageInfoLabel, hasImage
-        ? $"{colorCount} of 16 colors · right-click source to add"
+        ? $"{colorCount} of {QuantizationService.MaxColors} colors · right-click source to add"
         : "open an image first");
 
       loadGraphButton.Enabled = hasImage;
@@ -748,7 +748,7 @@ namespace Img4Dat
       // Returns false when the palette already holds 16 colours.
       if (!_quantizationService.AddColorToQuantisation(color))
       {
-                MessageBox.Show("Es sind maximal 16 Farben möglich.\nBitte zuerst eine Farbe entfernen (Rechtsklick auf die Farbe).",
+                MessageBox.Show($"Es sind maximal {QuantizationService.MaxColors} Farben möglich.\nBitte zuerst eine Farbe entfernen (Rechtsklick auf die Farbe).",
                   "Palette voll", MessageBoxButtons.OK, MessageBoxIcon.Information);
         return;
       }
@@ -763,7 +763,7 @@ namespace Img4Dat
     private void updateColors()
     {
       var colors = _quantizationService.GetColors();
-      for (int i = 0; i < 16; i++)
+      for (int i = 0; i < QuantizationService.MaxColors; i++)
       {
         if (i < colors.Count)
         {
