@@ -432,8 +432,8 @@ namespace Img4Dat.Triangulator
             log.DebugFormat("Change existing triangle {0}", t.Id);
 
             // The outer neighbours that faced t across E1 and E2 must now point to tnew and tnew2.
-            this.exchangeNeighourIn(neigb1, t, tnew);
-            this.exchangeNeighourIn(neigb2, t, tnew2);
+            this.exchangeNeighbourIn(neigb1, t, tnew);
+            this.exchangeNeighbourIn(neigb2, t, tnew2);
 
             // Outer edges that are already hard never need legalising or line clearing.
             bool tnewE1Done = tnew.E1.Hard;
@@ -800,7 +800,7 @@ namespace Img4Dat.Triangulator
 
             }
 
-            this.exchangeNeighourIn(neigb2, t, tnew);
+            this.exchangeNeighbourIn(neigb2, t, tnew);
 
             // If a triangle lies across the hit edge, it is split the same way, so that no vertex
             // hangs in the middle of an edge.
@@ -919,7 +919,7 @@ namespace Img4Dat.Triangulator
                         }
                     }
                 }
-                this.exchangeNeighourIn(neigb_3, neigb, tnew2);
+                this.exchangeNeighbourIn(neigb_3, neigb, tnew2);
             }
 
             // Read before any swap changes the triangles. An outer side that is hard or cleared
@@ -1101,8 +1101,8 @@ namespace Img4Dat.Triangulator
 
                         // Only tN and tn2N2 change owner across the flip. tN2 stays with t1 and
                         // tn2N stays with t2, so their back references are already right.
-                        exchangeNeighourIn(tN, t1, t2);
-                        exchangeNeighourIn(tn2N2, t2, t1);
+                        exchangeNeighbourIn(tN, t1, t2);
+                        exchangeNeighbourIn(tn2N2, t2, t1);
 
                         return true;
                     }
@@ -1231,7 +1231,7 @@ namespace Img4Dat.Triangulator
 
         }
 
-        private void exchangeNeighourIn(Triangle n, Triangle t2, Triangle t1)
+        private void exchangeNeighbourIn(Triangle n, Triangle t2, Triangle t1)
         {
             try
             {

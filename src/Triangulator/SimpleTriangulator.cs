@@ -510,8 +510,8 @@ namespace Img4Dat.Triangulator
             t.E2 = nt2.E3;
             log.DebugFormat($"Change existing triangle {t.Id}");
 
-            exchangeNeighourIn(e, t, nt1);
-            exchangeNeighourIn(n, t, nt2);
+            exchangeNeighbourIn(e, t, nt1);
+            exchangeNeighbourIn(n, t, nt2);
 
             // Read before any swap changes the triangles. An outer side that is already hard is
             // neither cleared nor checked for Delaunay, and each outer side is cleared at most
@@ -747,7 +747,7 @@ namespace Img4Dat.Triangulator
                 }
             }
 
-            exchangeNeighourIn(tnn2, t, nt1);
+            exchangeNeighbourIn(tnn2, t, nt1);
             if (tnn1 != null)
             {
                 Point tp1 = null;
@@ -819,7 +819,7 @@ namespace Img4Dat.Triangulator
                     }
                 }
 
-                exchangeNeighourIn(tnnn3, tnn1, nt2);
+                exchangeNeighbourIn(tnnn3, tnn1, nt2);
             }
 
             // Read before any swap changes the triangles. An outer side that is hard or cleared
@@ -962,8 +962,8 @@ namespace Img4Dat.Triangulator
 
                 // rr moved from t1 to t2 and ln2 from t2 to t1, so their back links are rewritten
                 // after the reassignment.
-                exchangeNeighourIn(rr, t1, t2);
-                exchangeNeighourIn(ln2, t2, t1);
+                exchangeNeighbourIn(rr, t1, t2);
+                exchangeNeighbourIn(ln2, t2, t1);
                 return true;
             }
             else
@@ -1032,7 +1032,7 @@ namespace Img4Dat.Triangulator
         /// Replaces the link to t2 in n with t1; a null n, or one that does not link to t2, is left
         /// as is.
         /// </summary>
-        private void exchangeNeighourIn(Triangle n, Triangle t2, Triangle t1) {
+        private void exchangeNeighbourIn(Triangle n, Triangle t2, Triangle t1) {
             try
             {
                 if (n != null)
