@@ -31,7 +31,7 @@ namespace Img4Dat
         /// <summary>
         /// Shared buffers: _arclen[i] is the path length from _pts[0] to _pts[i], while _u is
         /// relative to the current range, so _u[i] belongs to _pts[first + i]. _u holds only the
-        /// range last passed to ArcLengthParamaterize.
+        /// range last passed to ArcLengthParameterize.
         /// </summary>
         protected readonly List<Point> _pts = new List<Point>(256);
         protected readonly List<double> _arclen = new List<double>(256);
@@ -76,7 +76,7 @@ namespace Img4Dat
             // Reparameterize and FindMaxSquaredError all read it.
             split = 0;
             // Parameterize points, and attempt to fit curve
-            ArcLengthParamaterize(first, last);
+            ArcLengthParameterize(first, last);
             curve = null;
             for (int i = 0; i <= MAX_ITERS; ++i)
             {
@@ -244,7 +244,7 @@ namespace Img4Dat
         /// Computes the paramater 'u' for a subset of points. This is essentially just
         /// normalizing the arclengths to the range [0..1].
         /// </summary>
-        protected void ArcLengthParamaterize(int first, int last)
+        protected void ArcLengthParameterize(int first, int last)
         {
             var arclen = _arclen;
             var u = _u;

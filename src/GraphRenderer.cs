@@ -12,7 +12,7 @@ namespace Img4Dat
     public static class GraphRenderer
     {
         private static readonly Brush bSingle = new SolidBrush(System.Drawing.Color.Blue);
-        private static readonly Brush bfloat = new System.Drawing.SolidBrush(System.Drawing.Color.Red);
+        private static readonly Brush bDouble = new System.Drawing.SolidBrush(System.Drawing.Color.Red);
         private static readonly Brush bTriple = new System.Drawing.SolidBrush(System.Drawing.Color.Purple);
         private static readonly Brush bQuad = new System.Drawing.SolidBrush(System.Drawing.Color.DarkRed);
         private static readonly Brush bMulti = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
@@ -58,7 +58,7 @@ namespace Img4Dat
                 }
                 else if (p.Degree == 2)
                 {
-                    gr.FillEllipse(bfloat,
+                    gr.FillEllipse(bDouble,
                         (float)((p.X) * scale - (scale + ballSize) / 2.0),
                         (float)((p.Y) * scale - (scale + ballSize) / 2.0),
                         ballSize, ballSize);

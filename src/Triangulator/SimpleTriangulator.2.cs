@@ -89,7 +89,7 @@ namespace Img4Dat.Triangulator
 
             log.InfoFormat("Start triangulation ({0}, {1})", width, height);
 
-            this.addTemplatePointsWhereTempalteAndEdgesCut();
+            this.addTemplatePointsWhereTemplateAndEdgesCut();
 
             log.InfoFormat("Add points ({0})", this.allPoints.Count);
 
@@ -207,7 +207,7 @@ namespace Img4Dat.Triangulator
             log.Info("Comparisons: " + this.cntComp);
         }
 
-        private void addTemplatePointsWhereTempalteAndEdgesCut()
+        private void addTemplatePointsWhereTemplateAndEdgesCut()
         {
             foreach (Edge e in this.template.Edges)
             {

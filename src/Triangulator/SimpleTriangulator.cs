@@ -82,7 +82,7 @@ namespace Img4Dat.Triangulator
 
             snapGraphPointsToTemplateVertices();
             splitGraphEdgesAtTemplateVertices();
-            addTemplatePointsWhereTempalteAndEdgesCut();
+            addTemplatePointsWhereTemplateAndEdgesCut();
             log.Info($"Add points ({allPoints.Count})");
             addPoints(width, height);
             log.Info($"Triangulation done");
@@ -360,7 +360,7 @@ namespace Img4Dat.Triangulator
         /// ends are then chained by new hard edges. The four touch codes are skipped, and other
         /// non-zero codes are only logged.
         /// </summary>
-        private void addTemplatePointsWhereTempalteAndEdgesCut() {
+        private void addTemplatePointsWhereTemplateAndEdgesCut() {
             foreach (var e in template.Edges)
             {
                 if (!e.Hard)
