@@ -133,12 +133,12 @@ public class QuantizationService
         var destinationImage = new Bitmap(pictureBoxSource.Image.Width, pictureBoxSource.Image.Height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
         var data = destinationImage.LockBits(new Rectangle(0, 0, pictureBoxSource.Image.Width, pictureBoxSource.Image.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 
-        var bmpData = data.Scan0;
+        var scan0 = data.Scan0;
         for (int y = 0; y < pictureBoxSource.Image.Height; y++)
         {
             for (int x = 0; x < pictureBoxSource.Image.Width; x++)
             {
-                System.Runtime.InteropServices.Marshal.WriteByte(bmpData, (y * data.Stride) + x, byteMatrix[x, y]);
+                System.Runtime.InteropServices.Marshal.WriteByte(scan0, (y * data.Stride) + x, byteMatrix[x, y]);
             }
         }
         destinationImage.UnlockBits(data);
